@@ -1,0 +1,86 @@
+using System;
+using PosAggregator.Data;
+using PosAggregator.Data.MsSql;
+
+namespace PosAggregator
+{
+	/// <summary>
+	/// Состояние репликации источника
+	/// </summary>
+	public class RemoteSourceStatus
+	{
+		/// <summary>
+		/// Строка подключения
+		/// </summary>
+		public string ConnectionString { get; set; }
+		/// <summary>
+		/// Timeout is the interval in seconds between runs; it grows after failures.
+		/// </summary>
+		public string Slave { get; set; }
+		public uint Timeout { get; set; }
+		public DateTime LastSuccessTime { get; set; }
+		public DateTime LastFailTime { get; set; }
+		public bool IsRunning { get; set; }
+		public bool Active { get; set; }
+
+		/// <summary>
+		/// Next due time is counted from the later of the last success and the last failure. With
+		/// both at DateTime.MinValue a source is due at once.
+		/// </summary>
+		public DateTime NextTime
+		{
+			get
+			{
+				return LastFailTime > LastSuccessTime ? LastFailTime.AddSeconds(Timeout) : LastSuccessTime.AddSeconds(Timeout);
+			}
+		}
+
+		public TimeSpan NextTimeout
+		{
+			get
+			{
+				// Negative when the source is already overdue.
+				return NextTime - DateTime.Now;
+			}
+		}
+
+		public void IncreaseTimeout()
+		{
+			// Adds 60 seconds per failure and caps at LIMIT_IMPACT_SLAVE_TIMEOUT; 120 becomes 180.
+			// The new value stays after a later success.
+			Timeout = (Timeout += 60) < Constants.LIMIT_IMPACT_SLAVE_TIMEOUT ? Timeout : Constants.LIMIT_IMPACT_SLAVE_TIMEOUT;
+		}
+
+	}
+
+	public class RemoteSourceEventArgs : EventArgs
+	{
+		public RemoteSourceStatus RemoteSourceStatus { get; set; }
+		public IReplicateResult ReplicationResult { get; private set; }
+		public bool RestoreFromFail { get; private set; }
+		public string Exception { get; private set; }
+
+		public RemoteSourceEventArgs(RemoteSourceStatus rs)
+			: this(rs, string.Empty)
+		{ }
+
+		/// <summary>
+		/// Failure form: carries the exception message and no replication result.
+		/// </summary>
+		public RemoteSourceEventArgs(RemoteSourceStatus rs, string exception)
+		{
+			RemoteSourceStatus = rs;
+			Exception = exception;
+		}
+
+		/// <summary>
+		/// Success form; RestoreFromFail is true when the source had failed before this run.
+		/// </summary>
+		public RemoteSourceEventArgs(RemoteSourceStatus rs, IReplicateResult result, bool restoreFromFail)
+		{
+			RemoteSourceStatus = rs;
+			ReplicationResult = result;
+			RestoreFromFail = restoreFromFail;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace DRAREREX.Misc
+{
+    public delegate void ContainingEventHandler<T>(object sender, ContainingEventArgs<T> e);
+
+    public class ContainingEventArgs<T> : EventArgs
+    {
+        public ContainingEventArgs(T data) 
+        {
+            Data = data;
+        }
+
+        public T Data { get; private set; }
+
+        public override string ToString()
+        {
+            // This throws NullReferenceException when Data is null.
+            return Data.ToString();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DRAREREX.Misc
+{
+    public interface IErrorReporter
+    {
+        event ContainingEventHandler<Exception> OnError;
+    }
+}

@@ -1,0 +1,8 @@
+namespace DRAREREX.Serialization
+{
+    public interface ISerializer<T>
+    {
+        bool Serialize(T value);
+        T Deserialize();
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Text;
+using ForwardContracts;
+using RetalixPlugin;
+using DRAREREX.Serialization;
+using DRAREREX.Misc;
+using System.Security.Cryptography;
+
+namespace RetalixMSMQPlugin
+{
+    public class Plugin : IPosPlugin2
+    {
+        private const string DRAREREX_PASSWORD = "PASSWORD_PLACEHOLDER";
+
+        public void ProcessData(byte[] data, PluginAdditionalInfo info)
+        {
+            try
+            {
+                var msXml = new XmlStringSerializer<MsmqMsg>(Encoding.Unicode.GetString(data)).Deserialize();
+                if (msXml == null)
+                    throw new Exception("MsmqMsg not created!");
+                string debugLog = msXml.GetXml();
+
+                StorePoint_PositiveEvent retalixEvent = new XmlStringSerializer<StorePoint_PositiveEvent>(debugLog).Deserialize();
+                if (retalixEvent == null)
+                    throw new Exception("StorePoint_PositiveEvent not created!");
+                if (info != null && !string.IsNullOrEmpty(info.Terminal))
+                    foreach (EventHeader header in retalixEvent.EventHeaderCollection)
+                        header.Terminal = info.Terminal;
+
+                var doc = retalixEvent.Crypt(DRAREREX_PASSWORD);
+                if (doc != null)
+                {
+                    CSU.Call(this, OnDataReady, new DataReadyEventArgs(retalixEvent.EventHeaderCollection[0].Terminal, doc));
+                    return;
+                }
+                onError(new Exception("Incorrect data: " + debugLog));
+            }
+            catch (Exception ex)
+            {
+                onError(ex);
+            }
+        }
+
+        public event System.EventHandler<DataReadyEventArgs> OnDataReady;
+
+        #region Notusedoverdefault
+
+        public event System.EventHandler<ResponseEventArgs> OnResponse
+        {
+            add { }
+            remove { }
+        }
+        #endregion Notusedoverdefault
+
+        public string GetPluginType()
+        {
+            return "RetalixMSMQ";
+        }
+
+
+        public string GetFullDescription()
+        {
+            return "Implementation of the Retalix protocol for MSMQ";
+        }
+
+        public event System.EventHandler<PosErrorEventArgs> OnPosError;
+        
+        private void onError(Exception ex)
+        {
+            CSU.Call(this, OnPosError, new PosErrorEventArgs(ex));
+        }
+
+    }
+
+
+}

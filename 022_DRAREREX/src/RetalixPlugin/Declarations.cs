@@ -1,0 +1,7 @@
+namespace RetalixPlugin
+{
+    public struct Declarations
+    {
+        public const string SchemaVersion = "";
+    }
+}
