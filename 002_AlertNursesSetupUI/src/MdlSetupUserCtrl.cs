@@ -67,6 +67,8 @@ namespace AlertNursesSetup.UI
         private void MdlSetupUserCtrl_Load(object sender, EventArgs e)
         {
             FillData();
+            // The combo boxes were empty until now, so a Setting assigned earlier is shown again.
+            BindData(true);
         }
         private void FillData()
         {

@@ -87,7 +87,7 @@ namespace PosAggregatorSetup
                     ConnectionString = e.s != null ? e.s.GetParam("connectionstring") : MakeConnectionString(e.name),
                     User = e.s != null ? e.s.GetParam("user") : DEFAULT_USER,
                     Password = e.s != null ? e.s.GetParam("password") : DEFAULT_PASSWORD,
-                    Timeout = (uint)(e.s != null ? e.s.GetParamAsInt32("timeout") : MdlSetupUserCtrl.DEFAULT_TIMEOUT_MILLISECONDS),
+                    Timeout = e.s != null ? (uint)e.s.GetParamAsInt32("timeout") : MdlSetupUserCtrl.DEFAULT_TIMEOUT_MILLISECONDS,
 					Active = e.s != null ? e.s.GetParamAsInt32("active") != 0 : false,
                 })
                 .ToList();
@@ -295,7 +295,7 @@ namespace PosAggregatorSetup
                 {
                     e.Value = new string(PASSWORD_CHAR, e.Value.ToString().Length);
                 }
-                if(e.ColumnIndex == this.slavesGridView.Columns["_connectionstring"].Index)
+                if(e.ColumnIndex == this.slavesGridView.Columns["_connectionString"].Index)
                 {
                     DBConnection o = this.slavesGridView.Rows[e.RowIndex].DataBoundItem as DBConnection;
                     OleDbConnectionStringBuilder connectionStringBuilder = new OleDbConnectionStringBuilder(o.ConnectionString);

@@ -33,7 +33,8 @@ namespace PosAggregatorSetup
 		{
 			_msg = new Msg(parameters);
 
-			_control.Days = _msg.GetParamAsInt32(DAYS);
+			if (_msg.ContainsParam(DAYS))
+				_control.Days = _msg.GetParamAsInt32(DAYS);
 			_control.Initialize(_msg.GetUnion("SERVER"), _msg.GetUnion("SLAVE"));
         }
 

@@ -40,13 +40,14 @@ namespace ScheidtBachmannPlugin
                     string ucs2 = Encoding.Unicode.GetString(destBytes);
 
                     ucs2 = ucs2.Substring(2, ucs2.Length - 6);
+                    _buffer.Clear();
+                    _fillingBuffer = false;
+                    response(new byte[] { SBConsts.DLE, SBConsts.B1 });
                     parseString(ucs2);
                     if (_packet.Count > 0)
                     {
                         sendXml();
                     }
-                    _fillingBuffer = false;
-                    response(new byte[] { SBConsts.DLE, SBConsts.B1 });
                 }
                 else
                 {

@@ -62,8 +62,15 @@ namespace ThermalPlugin
 							data_arguments = m.Groups["val"].Value;
 							data_command = m.Groups["cmd"].Value;
 							data_string = m.Groups["str"].Value;
-							XmlDocument xml = ThermalConverter.ToXml(data_arguments, data_command, data_string, true);
-							OnDataReady(this, new DataReadyEventArgs(info.Address.ToString(), xml));
+							try
+							{
+								XmlDocument xml = ThermalConverter.ToXml(data_arguments, data_command, data_string, true);
+								OnDataReady(this, new DataReadyEventArgs(info.Address.ToString(), xml));
+							}
+							catch (Exception e)
+							{
+								OnPosError(this, new PosErrorEventArgs(e));
+							}
 						}
 						index = m.Index + m.Length;
 					}

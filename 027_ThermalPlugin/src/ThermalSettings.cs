@@ -18,7 +18,7 @@ namespace ThermalPlugin
 				if (_config == null)
 				{
 					var path = Path.GetDirectoryName(Assembly.GetAssembly(typeof(ThermalConverter)).Location);
-					var fullPath = path + @"\thermal_commands.xml";
+					var fullPath = Path.Combine(path, "thermal_commands.xml");
 					XmlSerializer xs = new XmlSerializer(typeof(ThermalConfig));
 					StreamReader sr = new StreamReader(fullPath);
 					_config = (ThermalConfig)xs.Deserialize(sr);

@@ -104,14 +104,7 @@ namespace ComPortNative
 
         public unsafe void SetPostData(ORange_ProcessDataCallBack pPostData)
         {
-            // The pPostData argument is not used. The installed callback only copies the received
-            // bytes into a local array.
-            m_Serial.SetPostData(new ORange_ProcessDataCallBack((dwLength, pbuffer) =>
-            {
-                byte[] retByte = new byte[dwLength];
-                IntPtr newData = new IntPtr(pbuffer);
-                Marshal.Copy(newData, retByte, 0, (int)dwLength);
-            }));
+            m_Serial.SetPostData(pPostData);
         }
 
         public delegate void PostData(uint dwLength, byte[] buffer);

@@ -77,7 +77,6 @@ namespace VelreRio {
                      continue;
                   }
                   else if (_isFenmeroAllow != true) {
-                     _sb.Append(Convert.ToChar(data[i]));
                      continue;
                   }
                   else if (data[i] == 13 || data[i] == 10) {

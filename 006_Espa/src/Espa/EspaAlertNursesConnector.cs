@@ -62,13 +62,14 @@ namespace Espa {
         #region IDisposable Members
 
         /// <summary>
-        /// Only unsubscribes and drops the connector; a second call does nothing, and the client
-        /// reference is kept.
+        /// Unsubscribes, stops the ESPA link layer and drops it; a second call does nothing, and the
+        /// client reference is kept.
         /// </summary>
         public void Dispose() {
             if (_espaConnector != null) {
                 _espaConnector.OnData -= _espaConnector_OnData;
                 _espaConnector.OnError -= _espaConnector_OnError;
+                ((IDisposable)_espaConnector).Dispose();
                 _espaConnector = null;
             }
         }

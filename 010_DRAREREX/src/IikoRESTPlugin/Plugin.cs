@@ -43,8 +43,7 @@ namespace IikoRESTPlugin
 			binding.OpenTimeout = binding.CloseTimeout = binding.SendTimeout = binding.ReceiveTimeout = TIMEOUT;
 			binding.UseDefaultWebProxy = false;
 			
-			WebChannelFactory<IIikoService> factory = new WebChannelFactory<IIikoService>(binding, new Uri(_settings.BaseURL));
-			_service = factory.CreateChannel();
+			_service = new IikoHttpService(new Uri(_settings.BaseURL), binding);
 		}
 		
 		public bool Start()

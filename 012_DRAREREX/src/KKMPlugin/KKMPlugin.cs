@@ -92,6 +92,9 @@ namespace KKMPlugin
                     if (data[i] == '\x0A' || data[i] == '\x0D')
                     {
                         string s = _inputDataBuffer.ToString();
+                        // The buffer is reset whether or not the record was recognised, so no
+                        // partial data carries over to the next line.
+                        _inputDataBuffer = new StringBuilder();
                         string[] raw_data = s.Split(DELIM);
                         int function_number;
                         // More than six fields are required so that the POS id at index 6 exists.
@@ -118,7 +121,7 @@ namespace KKMPlugin
                                     block.AddValue(packet.Fields[j], value);
                                 }
 
-                                CSU.Call(this, OnDataReady, new DataReadyEventArgs(raw_data[POS_ID_FIELD_INDEX], block.Xml));
+                                CSU.Call(this, OnDataReady, new DataReadyEventArgs(raw_data[POS_ID_FIELD_INDEX].Trim(SPACE, '"'), block.Xml));
                             }
                             else
                             {
@@ -126,9 +129,6 @@ namespace KKMPlugin
                                 CSU.Call(this, OnPosError, new PosErrorEventArgs(new Exception(error_str)));
                             }
                         }
-                        // The buffer is reset whether or not the record was recognised, so no
-                        // partial data carries over to the next line.
-                        _inputDataBuffer = new StringBuilder();
                     }
                     else
                     {

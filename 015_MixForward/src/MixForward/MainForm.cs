@@ -268,7 +268,7 @@ namespace MixForward
 
         private string GetFullLogGUID(string logGuid)
         {
-            return String.Format("{0}.{1}.{2}", LOGGER_CLIENT_NAME, _portType, logGuid.Replace(':', '_'));
+            return String.Format("{0}.{1}.{2}", LOGGER_CLIENT_NAME, _portType, logGuid.Replace(':', '_').Replace('/', '_').Replace('\\', '_'));
         }
 
         private void CreateBackUp(string szLogger)
@@ -482,6 +482,9 @@ namespace MixForward
                 e.Cancel = true;
                 return;
             }
+            // The tray icon goes before the real close: under Mono a tray icon left for its
+            // finalizer ends the process with an error.
+            notifyIcon1.Visible = false;
             // Forward connections are closed before the listener is stopped.
             m_Clients.Close();
             if (_server != null)

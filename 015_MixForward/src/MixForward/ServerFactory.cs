@@ -21,7 +21,7 @@ namespace MixForward
             m_ServerTypes[PortType.PLUGIN] = createPluginServer;
             m_ServerTypes[PortType.WEBSERVICE] = createWebService;
 
-            if (!m_ServerTypes.TryGetValue(portType, out Func<MixForwardConfig, IServer> d))
+            if (portType == null || !m_ServerTypes.TryGetValue(portType, out Func<MixForwardConfig, IServer> d))
             {
                 portType = PortType.TCPIP;
                 d = createNetServerTCP;

@@ -44,5 +44,11 @@ namespace PosAggregator
         public static TimeSpan DEFAULT_AGGREGATION_DELAY =
             TimeSpan.FromMinutes(30);
 
+        /// <summary>
+        /// The cap in seconds that failures can raise a slave's timeout to: the longest step of
+        /// TIMEOUTS, 20 minutes.
+        /// </summary>
+        public const uint LIMIT_IMPACT_SLAVE_TIMEOUT = 20 * 60;
+
     }
 }

@@ -53,34 +53,4 @@ namespace PosAggregator
 
 	}
 
-	public class RemoteSourceEventArgs : EventArgs
-	{
-		public RemoteSourceStatus RemoteSourceStatus { get; set; }
-		public IReplicateResult ReplicationResult { get; private set; }
-		public bool RestoreFromFail { get; private set; }
-		public string Exception { get; private set; }
-
-		public RemoteSourceEventArgs(RemoteSourceStatus rs)
-			: this(rs, string.Empty)
-		{ }
-
-		/// <summary>
-		/// Failure form: carries the exception message and no replication result.
-		/// </summary>
-		public RemoteSourceEventArgs(RemoteSourceStatus rs, string exception)
-		{
-			RemoteSourceStatus = rs;
-			Exception = exception;
-		}
-
-		/// <summary>
-		/// Success form; RestoreFromFail is true when the source had failed before this run.
-		/// </summary>
-		public RemoteSourceEventArgs(RemoteSourceStatus rs, IReplicateResult result, bool restoreFromFail)
-		{
-			RemoteSourceStatus = rs;
-			ReplicationResult = result;
-			RestoreFromFail = restoreFromFail;
-		}
-	}
 }

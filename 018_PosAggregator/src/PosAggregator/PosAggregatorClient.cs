@@ -3,11 +3,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
 using DRAREREX.Clients;
-using DRAREREX.Clients.Enums;
-using DRAREREX.Clients.Implementation;
-using DRAREREX.Exceptions;
 using DRAREREX.Misc;
-using DRAREREX.Services;
 using PosAggregator.BL;
 using PosAggregator.Data;
 using PosAggregator.Properties;
@@ -100,10 +96,22 @@ namespace PosAggregator
 		public PosAggregatorClient(string type, string id, string name, string slave, ILogWriter logger)
 			: base(type, id, name)
 		{
-			Runner = new ReplicationRunner();
+			Runner = createRunner();
 			Logger = logger;
 			_clearWorker = new BackgroundWorker() { WorkerSupportsCancellation = true };
 			_clearWorker.DoWork += clearWorker_DoWork;
+		}
+
+		/// <summary>
+		/// The runner named by the setting StoredProcRunner (an assembly-qualified type name);
+		/// ReplicationRunner when the setting is empty.
+		/// </summary>
+		private static IStoredProcRunner createRunner()
+		{
+			string typeName = Settings.Default.StoredProcRunner;
+			if (string.IsNullOrEmpty(typeName))
+				return new ReplicationRunner();
+			return (IStoredProcRunner)Activator.CreateInstance(System.Type.GetType(typeName, true));
 		}
 
 		#region clearWorker
@@ -430,6 +438,34 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 			Logger.WriteLog(string.Format("Running {0}", string.Join("\n", runningF)));
 			Logger.WriteLog(string.Format("Stopped {0}", string.Join("\n", stoppedF)));
 			Logger.WriteLog(string.Format("Disabled {0}", string.Join("\n", farms)));
+		}
+
+		/// <summary>
+		/// Makes every active source that is not running due now and re-arms the timer. A failed
+		/// source keeps its failure time, so its next success still tells RestoreFromFail.
+		/// </summary>
+		public void PullData(Msg msg)
+		{
+			Logger.WriteLog(string.Format("{0} PullData", DateTime.Now));
+			bool locked = false;
+			object t = null;
+			try
+			{
+				Monitor.Enter(t = _lock, ref locked);
+				DateTime now = DateTime.Now;
+				foreach (RemoteSourceStatus s in _remoteSources.Where(s => s.Active && !s.IsRunning))
+				{
+					s.LastSuccessTime = DateTime.MinValue;
+					if (s.LastFailTime != DateTime.MinValue)
+						s.LastFailTime = now.AddSeconds(-s.Timeout);
+				}
+			}
+			finally
+			{
+				if (locked)
+					Monitor.Exit(t);
+			}
+			armTimer();
 		}
 
 		public void Delete()

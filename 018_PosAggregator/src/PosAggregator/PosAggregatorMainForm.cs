@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using AxIIDK_COMLib;
 using PosAggregator.Properties;
 using DRAREREX.Clients;
 using DRAREREX.Clients.Interface;
-using DRAREREX.Configuration;
 using DRAREREX.GUI;
-using DRAREREX.Licensing;
-using DRAREREX.Log;
 using DRAREREX.Misc;
 using PosAggregator.Data;
 

@@ -23,8 +23,11 @@ namespace PosShopSetup.UI
       checkedListBox1.Items.Clear();
 
       checkAll.CheckState = CheckState.Unchecked;
+      // Adding a checked item raises ItemCheck, which must not set the box from a partial list.
+      _freezeChecking = true;
       foreach (KeyValuePair<string, string> item in available)
         checkedListBox1.Items.Add(new ListItem(item.Key, item.Value), selected.Contains(item.Key));
+      _freezeChecking = false;
     }
 
     public IList<string> GetSelected()

@@ -59,7 +59,7 @@ namespace Espa.Grammar
         public override int yylex()
         {
             // Peek blocks until a byte is queued or the stream is told to exit; an exit yields 0,
-            // which ends the parse as EOF.
+            // which ends the parse as EOF (a NUL byte on the line is an ERR).
             byte bcmd = _stream.Peek();
             ILexersCommand lexers;
             if (_dicCmd.TryGetValue(bcmd, out lexers))
@@ -82,7 +82,7 @@ namespace Espa.Grammar
                     yylval = EspaGrammar.ReadDigit(_stream);
                     return (int)Tokens.NUMBER;
                 }
-                if (bcmd == 0)
+                if (bcmd == 0 && _stream.IsClosed)
                 {
                     return (int)Tokens.EOF;
                 }

@@ -16,6 +16,7 @@ namespace Espa.Grammar
         void Push(Array buffer);
         void Pop();
         byte Peek();
+        bool IsClosed { get; }
     }
 }
 
@@ -36,7 +37,7 @@ namespace Espa
         /// update it under the lock.
         /// </summary>
         private ManualResetEvent _receiveEvent = new ManualResetEvent(false);
-        private AutoResetEvent _exitEvent = new AutoResetEvent(false);
+        private ManualResetEvent _exitEvent = new ManualResetEvent(false);
         private AutoResetEvent _threadCompleteEvent = new AutoResetEvent(false);
 
         #endregion
@@ -54,9 +55,16 @@ namespace Espa
         {
             Parser parser = new Parser();
             parser.SetScanner(new EspaAbstractScanner(this));
-            parser.OnData += OnData;
-            parser.Parse();
-            _threadCompleteEvent.Set();
+            // Forwards to whoever subscribes to OnData, also after this thread has started.
+            parser.OnData += (sender, e) => CSU.Call(sender, OnData, e.Data);
+            try
+            {
+                parser.Parse();
+            }
+            finally
+            {
+                _threadCompleteEvent.Set();
+            }
         }
         public event ContainingEventHandler<IEspaCommand> OnData;
         #endregion
@@ -121,6 +129,14 @@ namespace Espa
                 Values.Dequeue();
                 bufferChange();
             }
+        }
+
+        /// <summary>
+        /// True once Dispose has asked the parse loop to exit; from then on Peek returns 0.
+        /// </summary>
+        public bool IsClosed
+        {
+            get { return _exitEvent.WaitOne(0); }
         }
 
         /// <summary>

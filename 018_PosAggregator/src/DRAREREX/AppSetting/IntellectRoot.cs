@@ -78,7 +78,7 @@ namespace DRAREREX.AppSetting
         {
             string pathes = Environment.GetEnvironmentVariable("PATH") ?? string.Empty;
             // Extends PATH for this process only, so native DLLs in Modules load by file name.
-            pathes += ";" + path;
+            pathes += Path.PathSeparator + path;
             Environment.SetEnvironmentVariable("PATH", pathes);
         }
 

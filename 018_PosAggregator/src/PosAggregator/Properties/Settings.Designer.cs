@@ -35,6 +35,15 @@ namespace PosAggregator.Properties {
             }
         }
         
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string StoredProcRunner {
+            get {
+                return ((string)(this["StoredProcRunner"]));
+            }
+        }
+        
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

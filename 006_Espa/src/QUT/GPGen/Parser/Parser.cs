@@ -128,8 +128,8 @@ namespace QUT.GPGen.Parser
           case 11: // datas -> Number, DATA, RS, datas
 {
 				System.Diagnostics.Trace.WriteLine("NUMBER DATA " + "RS datas" + " ident = " + ValueStack[ValueStack.Depth-4] + " record = [" + ValueStack[ValueStack.Depth-3] + "]");
-				//Add into the data structure
-				_cmdList.Add(new Espa.Data.EspaDataRecord(ValueStack[ValueStack.Depth-4], ValueStack[ValueStack.Depth-3]));
+				//Add into the data structure: the right recursion reduces the last record first, so each earlier one goes in front
+				_cmdList.Insert(0, new Espa.Data.EspaDataRecord(ValueStack[ValueStack.Depth-4], ValueStack[ValueStack.Depth-3]));
 			  }
         break;
           case 12: // datas -> Number, DATA

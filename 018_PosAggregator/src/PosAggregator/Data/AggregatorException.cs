@@ -1,0 +1,12 @@
+using System;
+
+namespace PosAggregator.Data
+{
+    public class AggregatorException : Exception
+    {
+        public AggregatorException(string message)
+            : base(message)
+        {
+        }
+    }
+}

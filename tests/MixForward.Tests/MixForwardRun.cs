@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+/// <summary>
+/// MixForward.exe run as its user runs it: a copy of out/MixForward (with one plug-in in
+/// Protocols/) in a temporary folder, the given MixForward.exe.xml beside it, `mono MixForward.exe`
+/// on the test's display. Disposing kills it and removes the folder.
+/// </summary>
+class MixForwardRun : IDisposable
+{
+    public static readonly string Out = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(MixForwardRun).Assembly.Location), "..", "MixForward"));
+    public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+
+    public readonly string Dir = Path.Combine(Path.GetTempPath(), "mixforward-test-" + Guid.NewGuid().ToString("N"));
+    readonly Process _process;
+
+    public MixForwardRun(string config, string pluginDll = "MiniPosPlugin.dll")
+    {
+        Directory.CreateDirectory(Path.Combine(Dir, "Protocols"));
+        foreach (string file in Directory.GetFiles(Out))
+        {
+            File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
+        }
+        File.Copy(Path.Combine(Out, "Protocols", pluginDll), Path.Combine(Dir, "Protocols", pluginDll));
+        File.WriteAllText(Path.Combine(Dir, "MixForward.exe.xml"), config);
+
+        var start = new ProcessStartInfo("mono", "MixForward.exe")
+        {
+            WorkingDirectory = Dir,
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        _process = Process.Start(start);
+        _process.OutputDataReceived += (s, e) => { };
+        _process.ErrorDataReceived += (s, e) => { };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+    }
+
+    public static string Config(string inputPortType, int serverPort, int forwardPort, int allPort, int logFileMaxSize = 5242880, string protocol = "MiniPosPlugin")
+    {
+        return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<mix_forward_configuration>\n"
+            + (inputPortType == null ? "" : "  <InputPortType>" + inputPortType + "</InputPortType>\n")
+            + "  <ServerPort>" + serverPort + "</ServerPort>\n"
+            + "  <ProtocolName>" + protocol + "</ProtocolName>\n"
+            + "  <PingTime>1</PingTime>\n"
+            + "  <LogFileMaxSize>" + logFileMaxSize + "</LogFileMaxSize>\n"
+            + "  <forwards>\n"
+            + "    <forward id=\"POS7\" ip=\"127.0.0.1\" port=\"" + forwardPort + "\" />\n"
+            + "    <forward id=\"*\" ip=\"127.0.0.1\" port=\"" + allPort + "\" />\n"
+            + "  </forwards>\n</mix_forward_configuration>\n";
+    }
+
+    /// <summary>The window log (both rolled files), as far as written.</summary>
+    public string WindowLog()
+    {
+        var text = new StringBuilder();
+        foreach (string name in new[] { "MixForward.exe.LOG.1", "MixForward.exe.LOG" })
+        {
+            text.Append(Read(Path.Combine(Dir, name)));
+        }
+        return text.ToString();
+    }
+
+    public static string Read(string path)
+    {
+        try
+        {
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+        catch (IOException)
+        {
+            return string.Empty;
+        }
+    }
+
+    public static bool WaitUntil(Func<bool> condition)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.Elapsed < Timeout)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            Thread.Sleep(100);
+        }
+        return condition();
+    }
+
+    /// <summary>A TCP connection to MixForward's input, tried until it listens.</summary>
+    public TcpClient ConnectTerminal(int port)
+    {
+        TcpClient client = null;
+        Assert(WaitUntil(() =>
+        {
+            try
+            {
+                client = new TcpClient();
+                client.Connect(IPAddress.Loopback, port);
+                return true;
+            }
+            catch (SocketException)
+            {
+                client.Close();
+                return _process.HasExited;
+            }
+        }) && !_process.HasExited, "MixForward does not listen on " + port);
+        return client;
+    }
+
+    static void Assert(bool condition, string message)
+    {
+        if (!condition)
+        {
+            throw new Exception(message);
+        }
+    }
+
+    public void Dispose()
+    {
+        try
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+            }
+            _process.WaitForExit(5000);
+        }
+        catch (InvalidOperationException)
+        {
+        }
+        _process.Dispose();
+        try
+        {
+            Directory.Delete(Dir, true);
+        }
+        catch (IOException)
+        {
+        }
+    }
+}
+
+/// <summary>A forward device: accepts MixForward's connections on 127.0.0.1 and keeps what arrives.</summary>
+class Device : IDisposable
+{
+    readonly TcpListener _listener;
+    readonly StringBuilder _received = new StringBuilder();
+    readonly List<TcpClient> _clients = new List<TcpClient>();
+    readonly Thread _thread;
+
+    public Device(int port)
+    {
+        _listener = new TcpListener(IPAddress.Loopback, port);
+        _listener.Start();
+        _thread = new Thread(accept) { IsBackground = true };
+        _thread.Start();
+    }
+
+    public int Connections
+    {
+        get { lock (_clients) { return _clients.Count; } }
+    }
+
+    public string Received
+    {
+        get { lock (_received) { return _received.ToString(); } }
+    }
+
+    void accept()
+    {
+        try
+        {
+            while (true)
+            {
+                TcpClient client = _listener.AcceptTcpClient();
+                lock (_clients)
+                {
+                    _clients.Add(client);
+                }
+                new Thread(() => read(client)) { IsBackground = true }.Start();
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    void read(TcpClient client)
+    {
+        try
+        {
+            var buffer = new byte[8192];
+            NetworkStream stream = client.GetStream();
+            int n;
+            while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                lock (_received)
+                {
+                    _received.Append(Encoding.Default.GetString(buffer, 0, n));
+                }
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    public void Dispose()
+    {
+        _listener.Stop();
+        lock (_clients)
+        {
+            foreach (TcpClient client in _clients)
+            {
+                client.Close();
+            }
+        }
+    }
+}
