@@ -18,30 +18,33 @@ class MixForwardRun : IDisposable
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "mixforward-test-" + Guid.NewGuid().ToString("N"));
-    readonly Process _process;
+    readonly Helper _process;
 
-    public MixForwardRun(string config, string pluginDll = "MiniPosPlugin.dll")
+    /// <param name="protocolFiles">files of out/MixForward/Protocols to copy (plug-ins and their data); MiniPosPlugin.dll when none</param>
+    public MixForwardRun(string config, string[] protocolFiles = null, IDictionary<string, string> environment = null)
     {
         Directory.CreateDirectory(Path.Combine(Dir, "Protocols"));
         foreach (string file in Directory.GetFiles(Out))
         {
             File.Copy(file, Path.Combine(Dir, Path.GetFileName(file)));
         }
-        File.Copy(Path.Combine(Out, "Protocols", pluginDll), Path.Combine(Dir, "Protocols", pluginDll));
-        File.WriteAllText(Path.Combine(Dir, "MixForward.exe.xml"), config);
-
-        var start = new ProcessStartInfo("mono", "MixForward.exe")
+        foreach (string name in protocolFiles ?? new[] { "MiniPosPlugin.dll" })
         {
-            WorkingDirectory = Dir,
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-        };
-        _process = Process.Start(start);
-        _process.OutputDataReceived += (s, e) => { };
-        _process.ErrorDataReceived += (s, e) => { };
-        _process.BeginOutputReadLine();
-        _process.BeginErrorReadLine();
+            File.Copy(Path.Combine(Out, "Protocols", name), Path.Combine(Dir, "Protocols", name));
+        }
+        File.WriteAllText(Path.Combine(Dir, "MixForward.exe.xml"), config);
+        _process = new Helper("mono", "MixForward.exe", Dir, environment);
+    }
+
+    public bool HasExited
+    {
+        get { return _process.HasExited; }
+    }
+
+    /// <summary>Waits until the window log says the input server started; false if it did not or MixForward ended.</summary>
+    public bool Started(string serverName)
+    {
+        return WaitUntil(() => WindowLog().Contains(serverName + ": start listeninig...OK") || HasExited) && !HasExited;
     }
 
     public static string Config(string inputPortType, int serverPort, int forwardPort, int allPort, int logFileMaxSize = 5242880, string protocol = "MiniPosPlugin")
@@ -130,17 +133,6 @@ class MixForwardRun : IDisposable
 
     public void Dispose()
     {
-        try
-        {
-            if (!_process.HasExited)
-            {
-                _process.Kill();
-            }
-            _process.WaitForExit(5000);
-        }
-        catch (InvalidOperationException)
-        {
-        }
         _process.Dispose();
         try
         {
@@ -227,5 +219,74 @@ class Device : IDisposable
                 client.Close();
             }
         }
+    }
+}
+
+/// <summary>An outside program run for a test (socat, a stand-in); Disposing kills it.</summary>
+class Helper : IDisposable
+{
+    readonly Process _process;
+    readonly StringBuilder _output = new StringBuilder();
+
+    public Helper(string program, string arguments, string workingDirectory = null, IDictionary<string, string> environment = null)
+    {
+        var start = new ProcessStartInfo(program, arguments)
+        {
+            WorkingDirectory = workingDirectory ?? string.Empty,
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        if (environment != null)
+        {
+            foreach (KeyValuePair<string, string> pair in environment)
+            {
+                start.EnvironmentVariables[pair.Key] = pair.Value;
+            }
+        }
+        _process = Process.Start(start);
+        DataReceivedEventHandler keep = (s, e) => { lock (_output) { _output.AppendLine(e.Data); } };
+        _process.OutputDataReceived += keep;
+        _process.ErrorDataReceived += keep;
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+    }
+
+    public bool HasExited
+    {
+        get { return _process.HasExited; }
+    }
+
+    public string Output
+    {
+        get { lock (_output) { return _output.ToString(); } }
+    }
+
+    public static string Run(string program, string arguments)
+    {
+        using (var helper = new Helper(program, arguments))
+        {
+            if (helper._process.WaitForExit(10000))
+            {
+                helper._process.WaitForExit();
+            }
+            return helper.Output.Trim();
+        }
+    }
+
+    public void Dispose()
+    {
+        try
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+            }
+            _process.WaitForExit(5000);
+        }
+        catch (InvalidOperationException)
+        {
+        }
+        _process.Dispose();
     }
 }

@@ -87,7 +87,7 @@ public class MixForwardTests
     {
         using (var pos7 = new Device(17041))
         using (var all = new Device(17042))
-        using (var run = new MixForwardRun(MixForwardRun.Config("TCP", 17040, 17041, 17042, protocol: "ScheidtBachmann"), "ScheidtBachmannPlugin.dll"))
+        using (var run = new MixForwardRun(MixForwardRun.Config("TCP", 17040, 17041, 17042, protocol: "ScheidtBachmann"), new[] { "ScheidtBachmannPlugin.dll" }))
         {
             Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0 && all.Connections > 0), "forwards not connected");
             using (TcpClient terminal = run.ConnectTerminal(17040))
