@@ -30,11 +30,6 @@ namespace IidkStandIn
         public string Host { get; private set; }
         public int Port { get; private set; }
 
-        public bool IsConnected
-        {
-            get { lock (_lock) return _writer != null; }
-        }
-
         /// <summary>
         /// Connects in the background and reconnects whenever the core goes away.
         /// </summary>

@@ -13,10 +13,6 @@ namespace System.Data.OleDb
     {
         private const string PROVIDER = "Provider";
 
-        public OleDbConnectionStringBuilder()
-        {
-        }
-
         public OleDbConnectionStringBuilder(string connectionString)
         {
             ConnectionString = connectionString ?? string.Empty;

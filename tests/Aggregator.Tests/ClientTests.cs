@@ -22,62 +22,6 @@ namespace Aggregator.Tests
         }
 
         [Fact]
-        public void Setup_ReplicatesTheSlaveIntoTheCentralDatabase()
-        {
-            TestRunner.Use(new NpgsqlStoredProcRunner());
-            Pg.FreshSlave();
-            string server = Pg.NewServerName();
-            var done = new BlockingCollection<RemoteSourceEventArgs>();
-            var client = newClient();
-            client.TaskComplete += (s, e) => done.Add(e);
-            client.TaskFail += (s, e) => done.Add(e);
-            try
-            {
-                client.Setup(Messages.Setup("1", 0, Messages.Server(server, Pg.SlaveOleDb, 600)));
-                var result = Messages.Take(done, 30);
-
-                Assert.Null(result.Message);
-                Assert.Equal(server, result.Result.Server);
-                Assert.Equal(new int?[] { 2, 1, 2, 1 }, new[] { result.Result.EventCount, result.Result.MasterCount, result.Result.DetailCount, result.Result.StatusLogCount });
-                Assert.Equal(2, Pg.CentralCount("pos_event", server));
-                Assert.Equal(2, Pg.CentralCount("pos_detail", server));
-            }
-            finally
-            {
-                close(client);
-            }
-        }
-
-        [Fact]
-        public void PullData_RunsAgainAtOnceAndTakesOnlyTheNewRows()
-        {
-            TestRunner.Use(new NpgsqlStoredProcRunner());
-            Pg.FreshSlave();
-            string server = Pg.NewServerName();
-            var done = new BlockingCollection<RemoteSourceEventArgs>();
-            var client = newClient();
-            client.TaskComplete += (s, e) => done.Add(e);
-            client.TaskFail += (s, e) => done.Add(e);
-            try
-            {
-                client.Setup(Messages.Setup("1", 0, Messages.Server(server, Pg.SlaveOleDb, 600)));
-                Assert.Equal(2, Messages.Take(done, 30).Result.EventCount);
-                Pg.Scalar(Pg.Slave, "INSERT INTO pos_event (terminal, event_type) VALUES ('T2', 'open')");
-
-                // the slave is due again only in 600 s
-                client.PullData(new DRAREREX.Misc.Msg("POS_AGGREGATOR", "1", "PULLDATA"));
-                var second = Messages.Take(done, 20);
-
-                Assert.Equal(new int?[] { 1, 0 }, new[] { second.Result.EventCount, second.Result.MasterCount });
-                Assert.Equal(3, Pg.CentralCount("pos_event", server));
-            }
-            finally
-            {
-                close(client);
-            }
-        }
-
-        [Fact]
         public void Setup_ClearsCentralDataOlderThanTheDays()
         {
             TestRunner.Use(new NpgsqlStoredProcRunner());

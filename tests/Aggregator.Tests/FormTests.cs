@@ -106,10 +106,14 @@ namespace Aggregator.Tests
                     Assert.Equal(new[] { "POS_AGGREGATOR", "5", server }, new[] { start.SourceType, start.SourceId, start.GetParam("server") });
                     Assert.Equal(new[] { server, "2", "1", "2", "1", "0" }, new[] { complete.GetParam("Slave"), complete.GetParam("EventCount"),
                         complete.GetParam("MasterCount"), complete.GetParam("DetailCount"), complete.GetParam("StatusLogCount"), complete.GetParam("RestoreFromFail") });
+                    Assert.Equal(2, Pg.CentralCount("pos_event", server));
+                    Assert.Equal(2, Pg.CentralCount("pos_detail", server));
 
                     Pg.Scalar(Pg.Slave, "INSERT INTO pos_event (terminal, event_type) VALUES ('T2', 'open')");
                     writer.WriteLine(new Msg("POS_AGGREGATOR", "5", "PULLDATA").ToString());
+                    // the slave is due again only in 600 s
                     Assert.Equal("1", next(received, "NOTIFY_COMPLETE", 20).GetParam("EventCount"));
+                    Assert.Equal(3, Pg.CentralCount("pos_event", server));
 
                     Assert.True(form.ContainsClient("5"));
                     writer.WriteLine(new Msg("POS_AGGREGATOR", "5", "DELETE").ToString());

@@ -49,16 +49,22 @@ class MixForwardRun : IDisposable
 
     public static string Config(string inputPortType, int serverPort, int forwardPort, int allPort, int logFileMaxSize = 5242880, string protocol = "MiniPosPlugin")
     {
-        return "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<mix_forward_configuration>\n"
-            + (inputPortType == null ? "" : "  <InputPortType>" + inputPortType + "</InputPortType>\n")
-            + "  <ServerPort>" + serverPort + "</ServerPort>\n"
-            + "  <ProtocolName>" + protocol + "</ProtocolName>\n"
-            + "  <PingTime>1</PingTime>\n"
-            + "  <LogFileMaxSize>" + logFileMaxSize + "</LogFileMaxSize>\n"
-            + "  <forwards>\n"
-            + "    <forward id=\"POS7\" ip=\"127.0.0.1\" port=\"" + forwardPort + "\" />\n"
-            + "    <forward id=\"*\" ip=\"127.0.0.1\" port=\"" + allPort + "\" />\n"
-            + "  </forwards>\n</mix_forward_configuration>\n";
+        return Config(inputPortType, "  <ServerPort>" + serverPort + "</ServerPort>\n  <LogFileMaxSize>" + logFileMaxSize + "</LogFileMaxSize>",
+            protocol, "POS7", forwardPort, "*", allPort);
+    }
+
+    /// <summary>A configuration: input type and its settings (XML), the plug-in, forwards as id → port on 127.0.0.1.</summary>
+    public static string Config(string inputPortType, string settings, string protocolName, params object[] forwards)
+    {
+        var text = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<mix_forward_configuration>\n");
+        text.Append("  <InputPortType>" + inputPortType + "</InputPortType>\n");
+        text.Append(settings + "\n");
+        text.Append("  <ProtocolName>" + protocolName + "</ProtocolName>\n  <PingTime>1</PingTime>\n  <forwards>\n");
+        for (int i = 0; i < forwards.Length; i += 2)
+        {
+            text.Append("    <forward id=\"" + forwards[i] + "\" ip=\"127.0.0.1\" port=\"" + forwards[i + 1] + "\" />\n");
+        }
+        return text.Append("  </forwards>\n</mix_forward_configuration>\n").ToString();
     }
 
     /// <summary>The window log (both rolled files), as far as written.</summary>
@@ -106,7 +112,7 @@ class MixForwardRun : IDisposable
     public TcpClient ConnectTerminal(int port)
     {
         TcpClient client = null;
-        Assert(WaitUntil(() =>
+        Xunit.Assert.True(WaitUntil(() =>
         {
             try
             {
@@ -121,14 +127,6 @@ class MixForwardRun : IDisposable
             }
         }) && !_process.HasExited, "MixForward does not listen on " + port);
         return client;
-    }
-
-    static void Assert(bool condition, string message)
-    {
-        if (!condition)
-        {
-            throw new Exception(message);
-        }
     }
 
     public void Dispose()

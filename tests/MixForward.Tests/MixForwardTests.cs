@@ -47,8 +47,8 @@ public class MixForwardTests
         using (var run = new MixForwardRun(MixForwardRun.Config("UDP", 17020, 17021, 17022)))
         using (var terminal = new UdpClient())
         {
-            Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0 && all.Connections > 0
-                && run.WindowLog().Contains("'UDP' server at port 17020: start listeninig...OK")), "not started: " + run.WindowLog());
+            Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0 && all.Connections > 0), "forwards not connected");
+            Assert.True(run.Started("'UDP' server at port 17020"), "not started: " + run.WindowLog());
 
             byte[] data = Encoding.ASCII.GetBytes(Event100 + Event101);
             terminal.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, 17020));

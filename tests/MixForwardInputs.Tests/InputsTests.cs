@@ -31,7 +31,7 @@ public class InputsTests
                 string settings = "  <RS232_settings PortName=\"" + port + "\" BaudRate=\"9600\" DtrEnable=\"1\" RtsEnable=\"1\" />";
                 var shim = new Dictionary<string, string> { { "LD_PRELOAD", Path.Combine(InputsRun.Repo, "out", "libmodemlines.so") } };
 
-                using (var run = new MixForwardRun(InputsRun.Config("RS232", settings, "MiniPosPlugin", "POS7", 17111), new[] { "MiniPosPlugin.dll" }, shim))
+                using (var run = new MixForwardRun(MixForwardRun.Config("RS232", settings, "MiniPosPlugin", "POS7", 17111), new[] { "MiniPosPlugin.dll" }, shim))
                 {
                     Assert.True(run.Started("'RS232' server at port " + port), run.WindowLog());
                     using (var terminal = new FileStream(terminalEnd, FileMode.Open, FileAccess.Write))
@@ -90,7 +90,7 @@ public class InputsTests
         try
         {
             using (var t1 = new Device(17121))
-            using (var run = new MixForwardRun(InputsRun.Config("MSMQ", MsmqSettings(path, true, true), "RetalixMSMQ", "T1", 17121), new[] { "RetalixMSMQPlugin.dll" }))
+            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, true, true), "RetalixMSMQ", "T1", 17121), new[] { "RetalixMSMQPlugin.dll" }))
             {
                 Assert.True(MixForwardRun.WaitUntil(() => run.WindowLog().Contains("Connected client at " + path) || run.HasExited), run.WindowLog());
                 Send(path, "Cola");
@@ -120,7 +120,7 @@ public class InputsTests
             Send(path, "Stale");
             Thread.Sleep(1100);   // sent times carry whole seconds
             using (var t1 = new Device(17151))
-            using (var run = new MixForwardRun(InputsRun.Config("MSMQ", MsmqSettings(path, false, false), "RetalixMSMQ", "T1", 17151), new[] { "RetalixMSMQPlugin.dll" }))
+            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, false, false), "RetalixMSMQ", "T1", 17151), new[] { "RetalixMSMQPlugin.dll" }))
             {
                 Assert.True(MixForwardRun.WaitUntil(() => run.WindowLog().Contains("Connected client at " + path) || run.HasExited), run.WindowLog());
                 Thread.Sleep(1100);
@@ -170,7 +170,7 @@ public class InputsTests
             using (var all = new Device(17132))
             {
                 Assert.True(MixForwardRun.WaitUntil(() => rest.Output.Contains("listening")), rest.Output);
-                using (var run = new MixForwardRun(InputsRun.Config("PLUGIN", settings, "IikoREST", "T1", 17131, "*", 17132), new[] { "IikoRESTPlugin.dll", "IikoEvents.xslt" }))
+                using (var run = new MixForwardRun(MixForwardRun.Config("PLUGIN", settings, "IikoREST", "T1", 17131, "*", 17132), new[] { "IikoRESTPlugin.dll", "IikoEvents.xslt" }))
                 {
                     Assert.True(MixForwardRun.WaitUntil(() => all.Received.Contains("<EventId>e2</EventId>")), "forwarded: " + all.Received + rest.Output + run.WindowLog());
                     Assert.Contains("<FunctionName>orderPaid</FunctionName>", t1.Received);
@@ -189,7 +189,7 @@ public class InputsTests
     public void WebServiceJsonPostReachesTheDeviceAndIsAnswered()
     {
         using (var all = new Device(17141))
-        using (var run = new MixForwardRun(InputsRun.Config("WEBSERVICE", "  <ServerPort>17140</ServerPort>", "JsonPlugin", "*", 17141), new[] { "JsonPlugin.dll" }))
+        using (var run = new MixForwardRun(MixForwardRun.Config("WEBSERVICE", "  <ServerPort>17140</ServerPort>", "JsonPlugin", "*", 17141), new[] { "JsonPlugin.dll" }))
         {
             Assert.True(run.Started("'WEBSERVICE' server at port 17140"), run.WindowLog());
 

@@ -8,13 +8,7 @@ namespace AlertNursesSetup.Setting
     [Serializable]
     public class ModuleSetting
     {
-        private ComPortSetting _port = new ComPortSetting();
-
-        public ComPortSetting Port
-        {
-            get { return _port; }
-            set { _port = value; }
-        }
+        public ComPortSetting Port { get; set; } = new ComPortSetting();
 
         public int RefreshTime { get; set; } = 1;
 

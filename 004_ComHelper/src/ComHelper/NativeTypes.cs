@@ -1,14 +1,11 @@
-using System.Runtime.InteropServices;
-
 namespace ComHelper
 {
-    // The native layouts Module1 works on, as in a 32-bit process. Module1 only reads them through
-    // pointers at fixed offsets; nothing in this library creates them.
+    // The native layouts Module1 works on, as in a 32-bit process. Module1 only passes them by
+    // pointer and reads them at fixed offsets; nothing in this library creates them.
 
     /// <summary>
     /// Handle at +24 (-1 when closed), last error at +28, comm errors at +32, event handles at +52/+72/+92.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 96)]
     internal struct CSerialPort
     {
     }
@@ -18,40 +15,32 @@ namespace ComHelper
     /// </summary>
     internal struct ComHelperRoot
     {
-        internal int Handle;
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 20)]
     internal struct _OVERLAPPED
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 28)]
     internal struct _DCB
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 20)]
     internal struct _COMMTIMEOUTS
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 52)]
     internal struct _COMMCONFIG
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 12)]
     internal struct _COMSTAT
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 64)]
     internal struct _COMMPROP
     {
     }
 
-    [StructLayout(LayoutKind.Sequential, Size = 12)]
     internal struct _SECURITY_ATTRIBUTES
     {
     }
@@ -75,7 +64,5 @@ namespace ComPortNative
     /// </summary>
     internal struct SerialPortImpl
     {
-        internal global::ComHelper.CSerialPort Port;
-        internal global::ComHelper.ComHelperRoot Root;
     }
 }

@@ -70,10 +70,6 @@ namespace ComPortNative
         {
             return Run(() =>
             {
-                if (m_Port == null || !m_Port.IsOpen)
-                {
-                    throw new InvalidOperationException("The port is not open.");
-                }
                 m_bReading = true;
                 m_Reader = new Thread(ReadLoop) { IsBackground = true, Name = "ComHelper reader" };
                 m_Reader.Start();

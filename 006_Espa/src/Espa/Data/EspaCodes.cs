@@ -1,11 +1,11 @@
 namespace Espa.Data {
     /// <summary>
-    /// Control bytes the ESPA commands put on the wire (same values as EspaGrammar).
+    /// Control bytes the ESPA commands put on the wire: EspaGrammar's.
     /// </summary>
     internal static class EspaCodes {
-        public const byte EOT = 0x04;
-        public const byte ENQ = 0x05;
-        public const byte ACK = 0x06;
-        public const byte NAK = 0x15;
+        public const byte EOT = Espa.Grammar.EspaGrammar.EOT;
+        public const byte ENQ = Espa.Grammar.EspaGrammar.ENQ;
+        public const byte ACK = Espa.Grammar.EspaGrammar.ACK;
+        public const byte NAK = Espa.Grammar.EspaGrammar.NAK;
     }
 }

@@ -17,14 +17,11 @@ namespace QUT.Gppg {
 
         private State[] states;
         private Rule[] rules;
-        private string[] nonTerminals;
         private int errorToken;
         private int endOfFileToken;
 
         private State FsaState;
         private int NextToken;
-        private bool recovering;
-        private int tokensSinceLastError;
 
         protected ShiftReduceParser(AbstractScanner<TValue, TSpan> scanner) {
             Scanner = scanner;
@@ -52,8 +49,10 @@ namespace QUT.Gppg {
             this.rules = rules;
         }
 
+        /// <summary>
+        /// The names would only serve messages about nonterminals, which this parser does not write.
+        /// </summary>
         protected void InitNonTerminals(string[] names) {
-            nonTerminals = names;
         }
 
         protected static string CharToString(char input) {
@@ -107,12 +106,6 @@ namespace QUT.Gppg {
             FsaState = states[stateNumber];
             ValueStack.Push(Scanner.yylval);
             StateStack.Push(FsaState);
-            if (recovering) {
-                if (NextToken != errorToken)
-                    tokensSinceLastError++;
-                if (tokensSinceLastError > 5)
-                    recovering = false;
-            }
             if (NextToken != endOfFileToken)
                 NextToken = 0;
         }
@@ -136,8 +129,7 @@ namespace QUT.Gppg {
         }
 
         private bool ErrorRecovery() {
-            if (!recovering)
-                ReportError();
+            ReportError();
             if (!FindErrorRecoveryState())
                 return false;
             // Shift the error token, keeping the token that caused the error as lookahead.
@@ -145,10 +137,7 @@ namespace QUT.Gppg {
             NextToken = errorToken;
             Shift(FsaState.ParserTable[errorToken]);
             NextToken = lookahead;
-            bool discard = DiscardInvalidTokens();
-            recovering = true;
-            tokensSinceLastError = 0;
-            return discard;
+            return DiscardInvalidTokens();
         }
 
         private void ReportError() {
@@ -177,24 +166,15 @@ namespace QUT.Gppg {
         /// the parse.
         /// </summary>
         private bool DiscardInvalidTokens() {
-            if (FsaState.ParserTable != null) {
-                while (true) {
-                    if (NextToken == 0)
-                        NextToken = Scanner.yylex();
-                    if (NextToken == endOfFileToken)
-                        return false;
-                    if (FsaState.ParserTable.ContainsKey(NextToken))
-                        return true;
-                    NextToken = 0;
-                }
-            }
-            if (recovering && tokensSinceLastError == 0) {
-                // Looping on the same error action: drop one token at a time.
+            while (true) {
+                if (NextToken == 0)
+                    NextToken = Scanner.yylex();
                 if (NextToken == endOfFileToken)
                     return false;
+                if (FsaState.ParserTable.ContainsKey(NextToken))
+                    return true;
                 NextToken = 0;
             }
-            return true;
         }
     }
 }

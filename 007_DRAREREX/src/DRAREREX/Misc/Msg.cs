@@ -121,16 +121,11 @@ namespace DRAREREX.Misc {
       List<Msg> items = new List<Msg>();
       for(int i = 0; i < count; i++)
         items.Add(new Msg(name, i.ToString(CultureInfo.InvariantCulture), string.Empty));
-      string prefix = name + ".";
       foreach(string key in _names) {
-        if(!key.StartsWith(prefix, StringComparison.Ordinal))
-          continue;
-        string rest = key.Substring(prefix.Length);
-        int dot = rest.LastIndexOf('.');
-        int index;
-        if(dot <= 0 || !int.TryParse(rest.Substring(dot + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index) || index >= count)
-          continue;
-        items[index].SetParam(rest.Substring(0, dot), _params[key]);
+        string param;
+        int index = unionIndex(name, key, out param);
+        if(index >= 0 && index < count)
+          items[index].SetParam(param, _params[key]);
       }
       return items;
     }
@@ -140,14 +135,10 @@ namespace DRAREREX.Misc {
     /// </summary>
     public void SetUnion(string name, IEnumerable<Msg> items) {
       int old = GetCount(name);
-      string prefix = name + ".";
       foreach(string key in _names.ToList()) {
-        if(!key.StartsWith(prefix, StringComparison.Ordinal))
-          continue;
-        string rest = key.Substring(prefix.Length);
-        int dot = rest.LastIndexOf('.');
-        int index;
-        if(dot > 0 && int.TryParse(rest.Substring(dot + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index) && index < old)
+        string param;
+        int index = unionIndex(name, key, out param);
+        if(index >= 0 && index < old)
           removeParam(key);
       }
       int count = 0;
@@ -177,6 +168,23 @@ namespace DRAREREX.Misc {
     private void removeParam(string name) {
       if(_params.Remove(name))
         _names.Remove(name);
+    }
+
+    /// <summary>
+    /// The item index of key when it is parameter param of an item of the list name (name.param.index), else -1.
+    /// </summary>
+    private static int unionIndex(string name, string key, out string param) {
+      param = null;
+      string prefix = name + ".";
+      if(!key.StartsWith(prefix, StringComparison.Ordinal))
+        return -1;
+      string rest = key.Substring(prefix.Length);
+      int dot = rest.LastIndexOf('.');
+      int index;
+      if(dot <= 0 || !int.TryParse(rest.Substring(dot + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index))
+        return -1;
+      param = rest.Substring(0, dot);
+      return index;
     }
 
     private static string toText(object value) {

@@ -7,18 +7,9 @@ namespace DRAREREX.Serialization
     /// <typeparam name="T">Type of the XML object.</typeparam>
     public class XmlFileSerializer<T> : XmlValidatingSerializer<T>, ISerializer<T> where T : class, new()
     {
-        public XmlFileSerializer(string fileName) : this(fileName, null)
-        {
-        }
-
-        public XmlFileSerializer(string fileName, string schemaName) : base(schemaName)
+        public XmlFileSerializer(string fileName) : base(null)
         {
             _fileName = fileName;
-        }
-
-        public string FileName
-        {
-            get { return _fileName; }
         }
 
         /// <summary>Writes the object to the file</summary>

@@ -39,10 +39,7 @@ namespace DRAREREX.GUI
             _log = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill };
             _aboutButton = new Button { Text = "About", Dock = DockStyle.Right };
             _aboutButton.Click += (s, e) => MessageBox.Show(this, string.Format("{0} {1}", Text, Assembly.GetEntryAssembly() != null ? Assembly.GetEntryAssembly().GetName().Version.ToString() : string.Empty), Text);
-            Button clearButton = new Button { Text = "Clear", Dock = DockStyle.Left };
-            clearButton.Click += (s, e) => _log.Clear();
             Panel top = new Panel { Dock = DockStyle.Top, Height = 28 };
-            top.Controls.Add(clearButton);
             top.Controls.Add(_aboutButton);
             StatusStrip statusStrip = new StatusStrip();
             _status = new ToolStripStatusLabel(GuiRes.IntellectDisconnectedString);
@@ -103,13 +100,7 @@ namespace DRAREREX.GUI
             if (_link != null)
                 _link.Dispose();
             // the program's objects end as on DELETE
-            List<IITVClient> clients;
-            lock (_clients)
-            {
-                clients = new List<IITVClient>(_clients.Values);
-                _clients.Clear();
-            }
-            foreach (IITVClient client in clients)
+            foreach (IITVClient client in takeAll())
                 OnDeleteClient(client);
             notifyIcon.Visible = false;
             notifyIcon.Dispose();
@@ -145,9 +136,7 @@ namespace DRAREREX.GUI
         /// </summary>
         protected void ProcessCoreMessage(Msg msg)
         {
-            IITVClient client;
-            lock (_clients)
-                _clients.TryGetValue(msg.SourceId, out client);
+            IITVClient client = GetClient(msg.SourceId);
             if (msg.Action == MSG_SETUP)
             {
                 if (client == null)
@@ -193,13 +182,7 @@ namespace DRAREREX.GUI
 
         public void RemoveAll()
         {
-            List<IITVClient> clients;
-            lock (_clients)
-            {
-                clients = new List<IITVClient>(_clients.Values);
-                _clients.Clear();
-            }
-            foreach (IITVClient client in clients)
+            foreach (IITVClient client in takeAll())
                 client.Release();
         }
 
@@ -210,6 +193,19 @@ namespace DRAREREX.GUI
         }
 
         #endregion
+
+        /// <summary>
+        /// Empties the set of clients and returns those it held.
+        /// </summary>
+        private List<IITVClient> takeAll()
+        {
+            lock (_clients)
+            {
+                List<IITVClient> clients = new List<IITVClient>(_clients.Values);
+                _clients.Clear();
+                return clients;
+            }
+        }
 
         void ILoggerEvents.WriteLine(string message)
         {
