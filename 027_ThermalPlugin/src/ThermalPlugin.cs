@@ -21,7 +21,7 @@ namespace ThermalPlugin
 		/// <summary>
 		/// My work copy of data buffer.
 		/// </summary>
-		static StringBuilder _parserData = new StringBuilder();
+		StringBuilder _parserData = new StringBuilder();
 
 		#region IPosPlugin Members
 

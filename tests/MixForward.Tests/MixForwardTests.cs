@@ -58,6 +58,27 @@ public class MixForwardTests
     }
 
     [Fact]
+    public void OnlyTheDownDeviceIsReportedUnconnected()
+    {
+        // POS7's device (port 17051) is down; the catch-all gets the data and must not be reported.
+        using (var all = new Device(17052))
+        using (var run = new MixForwardRun(MixForwardRun.Config("TCP", 17050, 17051, 17052)))
+        {
+            Assert.True(MixForwardRun.WaitUntil(() => all.Connections > 0), "catch-all not connected");
+            using (TcpClient terminal = run.ConnectTerminal(17050))
+            {
+                Thread.Sleep(300);
+                byte[] data = Encoding.ASCII.GetBytes(Event100);
+                terminal.GetStream().Write(data, 0, data.Length);
+
+                Assert.True(MixForwardRun.WaitUntil(() => all.Received.Contains("<DocId>100</DocId>")), "forwarded: " + all.Received);
+                Assert.True(MixForwardRun.WaitUntil(() => run.WindowLog().Contains("No connection with 127.0.0.1:17051 for terminal 'POS7'")), run.WindowLog());
+            }
+            Assert.DoesNotContain("for terminal '*'", run.WindowLog());
+        }
+    }
+
+    [Fact]
     public void TerminalLogRollsToBakAtLogFileMaxSize()
     {
         using (var pos7 = new Device(17031))

@@ -114,6 +114,16 @@ public class PluginTests
     }
 
     [Fact]
+    public void PSILineWhoseEventFailsLeavesTheBuffer()
+    {
+        var c = new Chain("PSIPlugin").Feed("Type=Motion, Channel= , ID=5, Status=03\r\n").Feed("Type=Door, Channel=3, ID=6, Status=00\r\n");
+        Assert.Single(c.Errors);
+        var e = Assert.Single(c.Out);
+        Assert.Equal("3", e.Key);
+        Assert.Equal("Door", X(e, "//Type"));
+    }
+
+    [Fact]
     public void RetalixMSMQMessageGoesEncryptedToTheQueueTerminal()
     {
         string ev = "<StorePoint-PositiveEvent><EventHeader Terminal=\"9\" TransactionType=\"1\" Status=\"0\"/>"
@@ -206,5 +216,16 @@ public class PluginTests
         var c = new Chain("ThermalPlugin").Feed("ZZ|x\n01|a\n").Feed("02|b\n");
         Assert.Single(c.Errors);
         Assert.Equal(new[] { "1", "2" }, c.Out.Select(e => X(e, "//FunctionNumber")));
+    }
+
+    [Fact]
+    public void ThermalTerminalsKeepTheirOwnPartialData()
+    {
+        // MixForward makes one plug-in per terminal: A's unfinished command must not take in B's.
+        var a = new Chain("ThermalPlugin").Feed("01|Alpha/1");
+        var b = new Chain("ThermalPlugin").Feed("02|Beta/2\n");
+        a.Feed("\n");
+        Assert.Equal(new[] { "Beta", "2" }, new[] { "Item0", "Item1" }.Select(n => X(Assert.Single(b.Out), "//" + n)));
+        Assert.Equal(new[] { "Alpha", "1" }, new[] { "Item0", "Item1" }.Select(n => X(Assert.Single(a.Out), "//" + n)));
     }
 }

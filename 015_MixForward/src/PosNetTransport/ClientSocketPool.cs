@@ -97,13 +97,14 @@ namespace PosNetTransport
             // The order matters: the terminal's destination is tried before the catch-all.
             string[] aid = new string[2] { id, "*" };
             foreach (string k in aid) {
+                bool sent = true;
                 if (m_socks.ContainsKey(k)) {
                     if (m_socks[k] != null && m_socks[k].IsConnected) {
                         if (!m_socks[k].Send(value)) {
-                            b = false;
+                            sent = false;
                         }
                     } else {
-                        b = false;
+                        sent = false;
                     }
                 } else {
                     if(k != "*") {
@@ -115,9 +116,10 @@ namespace PosNetTransport
                     }
                 }
                 // Failures are reported with the destination's address and port, so they can be
-                // told apart from a missing destination.
-                if (!b && m_socks.ContainsKey(k))
+                // told apart from a missing destination; only the destination that failed is named.
+                if (!sent)
                 {
+                    b = false;
                     ClientSocket soc = m_socks[k];
                     string str = string.Format("No connection with {0}:{1} for terminal '{2}'",soc.IpAddress,soc.Port,k);
                     if (OnSendError != null)

@@ -71,6 +71,9 @@ namespace PSIPlugin
                     if( data[i] == 13 || data[i] == 10)
                     {
                         var rawData = _sb.ToString();
+                        // The buffer is cleared whether or not the line matched or its event could
+                        // be made, so unmatched or failed lines are discarded.
+                        _sb.Clear();
                         // CR LF produces two terminators; the second finds an empty buffer and is
                         // skipped, as are blank lines.
                         if(String.IsNullOrEmpty(rawData))continue;
@@ -108,11 +111,6 @@ namespace PSIPlugin
                             OnDataReady(this, new DataReadyEventArgs(channel, doc));
 
                         }
-                    
-                        // The buffer is cleared whether or not the line matched, so unmatched
-                        // lines are discarded. If a handler throws before this point, the buffer
-                        // keeps the old line and the next bytes are appended to it.
-                        _sb.Clear();
                    }
                    else
                    {
