@@ -12,7 +12,7 @@ namespace ComPortNative
         /// </summary>
         public ComHelper()
         {
-            m_nCount++;
+            System.Threading.Interlocked.Increment(ref m_nCount);
         }
 
         /// <summary>
@@ -21,8 +21,7 @@ namespace ComPortNative
         /// </summary>
         ~ComHelper()
         {
-            m_nCount--;
-            if (m_nCount == 0)
+            if (System.Threading.Interlocked.Decrement(ref m_nCount) == 0)
             {
                 m_Buffer.Clear();
             }
@@ -48,9 +47,10 @@ namespace ComPortNative
         public unsafe void InitConnection(string sPortName, int dwBaudRate, int dwDataBits, int dwParity, int dwStopBits, int dwFlowControl)
         {
             
+            System.IntPtr szPortName = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(sPortName);
             // The port is configured and opened only if OpenPortx returns 1. On any other result
             // this method does nothing and reports nothing.
-            if (m_Serial.OpenPortx((sbyte*)(System.IntPtr)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(sPortName), dwBaudRate, dwDataBits, dwParity, dwStopBits, dwFlowControl) == 1)
+            if (m_Serial.OpenPortx((sbyte*)szPortName, dwBaudRate, dwDataBits, dwParity, dwStopBits, dwFlowControl) == 1)
             {
                 // The bytes are copied into a managed array before ProcessData runs. After the
                 // callback returns, the native buffer can no longer be relied on.
@@ -69,6 +69,7 @@ namespace ComPortNative
                 m_Serial.SetStopBits(dwStopBits);
                 m_Serial.OpenDevice();
             }
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(szPortName);
 
         }
 
@@ -83,6 +84,7 @@ namespace ComPortNative
             System.Runtime.InteropServices.Marshal.Copy(pbytBufferSend, 0, ip, (int)pbytBufferSend.Length);
             byte* bp = (byte*)ip.ToPointer();
             m_Serial.WriteMessageT1(bp, (uint)pbytBufferSend.Length);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
         }
 
         public void CloseConnection()
