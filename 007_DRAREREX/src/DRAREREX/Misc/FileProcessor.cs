@@ -15,7 +15,7 @@ namespace DRAREREX.Misc {
     /// </summary>
     public static bool Replace(string fileName, string pattern, string replacement, Encoding encoding) {
       try {
-        string text = File.ReadAllText(fileName);
+        string text = File.ReadAllText(fileName, encoding);
         var regex = new Regex(pattern);
         var processor = new MatchProcessor(replacement);
         // The evaluator returns the replacement literally, so "$1" style group references in it

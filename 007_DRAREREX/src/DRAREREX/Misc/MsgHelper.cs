@@ -35,7 +35,7 @@ namespace DRAREREX.Misc {
     }
 
     public static byte[] GetByteArray(Msg msg, string name) {
-      return Convert.FromBase64String(GetString(msg, name));
+      return get(msg, name, () => Convert.FromBase64String(msg.GetParam(name)));
     }
 
     public static List<byte[]> GetByteArrays(Msg msg, string name) {

@@ -110,6 +110,13 @@ namespace DRAREREX.Misc {
     #region private methods
     private void dataSourcePropertyChanged(object sender, PropertyChangedEventArgs e) {
       RegistryInfo reg;
+      // A null or empty name means every property changed.
+      if(string.IsNullOrEmpty(e.PropertyName)) {
+        foreach(var propertyName in Bindings.Keys) {
+          dataSourcePropertyChanged(sender, new PropertyChangedEventArgs(propertyName));
+        }
+        return;
+      }
       // Changes of properties that are not bound are ignored.
       if(Bindings.TryGetValue(e.PropertyName, out reg)) {
         reg.Value = ReflectionHelper.GetPropertyValue(DataSource, e.PropertyName);
@@ -136,8 +143,8 @@ namespace DRAREREX.Misc {
         }},
         {typeof (decimal), s => {
           decimal result;
-          // Only digits and a point in invariant culture are accepted, so "1,5" or "-2" become 0.
-          return decimal.TryParse(value, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result) ? result : 0;
+          // Only a sign, digits and a point in invariant culture are accepted, so "1,5" becomes 0.
+          return decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result) ? result : 0;
         }}
       };
       Func<string, object> converter;
