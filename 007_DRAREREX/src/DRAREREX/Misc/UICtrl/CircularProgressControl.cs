@@ -169,6 +169,7 @@ namespace DRAREREX.Misc.UICtrl
             DoubleBuffered = true;
 
             InitializeComponent();
+            components.Add(_paintTimer);
             InitMember();
 
             _paintTimer.Tick += OnTimerTick;
@@ -196,10 +197,11 @@ namespace DRAREREX.Misc.UICtrl
                     return;
             }
 
-            // Resets after a full turn to keep the angle bounded. 0 and 2π draw the same.
+            // Wraps after a full turn to keep the angle bounded. An angle and the same angle plus
+            // 2π draw the same.
             if (Math.Abs(_angle) >= 2 * Math.PI)
             {
-                _angle = 0;
+                _angle %= 2 * Math.PI;
             }
 
             // Перерисовывем контрол.
@@ -249,6 +251,7 @@ namespace DRAREREX.Misc.UICtrl
                 // The clamp keeps Color.FromArgb from getting a negative alpha.
                 alpha = Math.Max(alpha - _alphaDecrement, 0);
             }
+            tickPen.Dispose();
         }
 
         private void InitMember()
