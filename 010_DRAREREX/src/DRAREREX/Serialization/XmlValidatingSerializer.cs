@@ -44,7 +44,7 @@ namespace DRAREREX.Serialization
 				
 				if( !string.IsNullOrEmpty(_schemaName) ) {
 					settings = new XmlReaderSettings();
-					// Each validation problem is raised through OnError and does not stop reading.
+					// The first validation problem stops reading and is raised through OnError.
 					settings.ValidationEventHandler += validationEvent;
 					settings.ValidationType = ValidationType.Schema;
 					settings.Schemas.Add(null, _schemaName);
@@ -83,7 +83,7 @@ namespace DRAREREX.Serialization
 
 		private void validationEvent( object sender, ValidationEventArgs e )
 		{
-			Error(new Exception(getErrorMessage(e)));
+			throw new Exception(getErrorMessage(e));
 		}
 
 		private string getErrorMessage( ValidationEventArgs e )

@@ -52,8 +52,8 @@ namespace DRAREREX.Serialization
                 {
                     settings = new XmlReaderSettings();
                     // With a handler attached, XmlReader passes schema violations to it instead of
-                    // throwing. Reading goes on, so an object may still be returned after errors
-                    // were reported.
+                    // throwing. The handler throws, so the first violation ends reading and null is
+                    // returned.
                     settings.ValidationEventHandler += validationEvent;
                     settings.ValidationType = ValidationType.Schema;
                     // The schema file is loaded again on every Deserialize call.
@@ -88,7 +88,7 @@ namespace DRAREREX.Serialization
         /// <param name="e">Аргумент</param>
         private void validationEvent(object sender, ValidationEventArgs e)
         {
-            Error(new Exception(getErrorMessage(e)));
+            throw new Exception(getErrorMessage(e));
         }
 
         /// <summary>Создаёт сообщение с ошибкой, на основе аргумента</summary>

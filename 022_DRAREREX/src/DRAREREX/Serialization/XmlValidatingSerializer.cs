@@ -66,7 +66,7 @@ namespace DRAREREX.Serialization
 
         private void validationEvent(object sender, ValidationEventArgs e)
         {
-            Error(new Exception(getErrorMessage(e)));
+            throw new Exception(getErrorMessage(e));
         }
 
         private string getErrorMessage(ValidationEventArgs e)
