@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Text;
 using ForwardContracts;
 using RetalixPlugin;
@@ -10,7 +11,8 @@ namespace RetalixMSMQPlugin
 {
     public class Plugin : IPosPlugin2
     {
-        private const string DRAREREX_PASSWORD = "PASSWORD_PLACEHOLDER";
+        // Read from RetalixMSMQPlugin.dll.config beside this assembly.
+        private readonly string DRAREREX_PASSWORD = ConfigurationManager.OpenExeConfiguration(typeof(Plugin).Assembly.Location).AppSettings.Settings["Password"].Value;
 
         public void ProcessData(byte[] data, PluginAdditionalInfo info)
         {
