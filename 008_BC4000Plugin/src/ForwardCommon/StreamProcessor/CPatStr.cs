@@ -52,7 +52,7 @@ namespace ForwardCommon.StreamProcessor
 						{
 							if ((i == (this._length - 1)))
 							{
-								this._matches.Initialize();
+								System.Array.Clear(this._matches, 0, this._matches.Length);
 								return true;
 							}
 							this._matches[i] = true;

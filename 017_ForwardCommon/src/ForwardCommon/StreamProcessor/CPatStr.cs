@@ -42,9 +42,9 @@ namespace ForwardCommon.StreamProcessor
                         {
                             if (i == (_length - 1))
                             {
-                                // Initialize does not clear a bool array of a value type, so
-                                // earlier partial-match flags are still there for the next call.
-                                _matches.Initialize();
+                                // All partial-match flags are cleared, so the next match starts
+                                // after this one.
+                                Array.Clear(_matches, 0, _matches.Length);
                                 return true;
                             }
                             else

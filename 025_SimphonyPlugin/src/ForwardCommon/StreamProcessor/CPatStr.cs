@@ -56,7 +56,7 @@ namespace ForwardCommon.StreamProcessor
                         // overlapping matches are not carried over.
                         if (i == _length - 1)
                         {
-                            _matches.Initialize();
+                            Array.Clear(_matches, 0, _matches.Length);
                             return true;
                         }
                         _matches[i] = true;

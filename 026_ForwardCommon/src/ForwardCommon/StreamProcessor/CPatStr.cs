@@ -41,9 +41,8 @@ namespace ForwardCommon.StreamProcessor
                         {
                             if (i == _length - 1)
                             {
-                                // Initialize does nothing on a bool array, so the prefix flags
-                                // survive a full match.
-                                _matches.Initialize();
+                                // The prefix flags are cleared, so none survives a full match.
+                                Array.Clear(_matches, 0, _matches.Length);
                                 return true;
                             }
                             else
