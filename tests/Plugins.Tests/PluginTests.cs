@@ -88,8 +88,10 @@ public class PluginTests
     [Fact]
     public void NumeronMessageBecomesStartInfoCounterNominalEnd()
     {
+        // The end key after the message, outside any message, must not bring it again.
         var c = new Chain("Numeron").Feed("<?xml version=\"1.0\"?><CCM Type=\"D\" Name=\"N1\"><Info>hi</Info>"
-            + "<Counter DepositID=\"5\" StartTime=\"s\" EndTime=\"e\"><Nominal Currency=\"RUB\" Value=\"100\" Number=\"3\"/></Counter></CCM>");
+            + "<Counter DepositID=\"5\" StartTime=\"s\" EndTime=\"e\"><Nominal Currency=\"RUB\" Value=\"100\" Number=\"3\"/></Counter></CCM>")
+            .Feed("</CCM>");
         Assert.All(c.Out, e => Assert.Equal("N1", e.Key));
         Assert.Equal(new[] { "5", "1", "2", "3", "4" }, c.Out.Select(e => X(e, "//FunctionNumber")));
         Assert.Equal("100", X(c.Out[3], "//Value"));
@@ -98,8 +100,9 @@ public class PluginTests
     [Fact]
     public void BelroLiaMessagesGoThroughTheStylesheetToTheirTill()
     {
+        // The stray end tag between the messages must not bring the first one again.
         var c = new Chain("BelroLia").Feed("<POSEventMessage><till>3</till><event>Sale</event></POSEventMessage>"
-            + "<POSEventMessage><event>Open</event></POSEventMessage>");
+            + "</POSEventMessage><POSEventMessage><event>Open</event></POSEventMessage>");
         Assert.Empty(c.Errors);
         Assert.Equal(new[] { "3", "*" }, c.Out.Select(e => e.Key));
         Assert.Equal("Sale", X(c.Out[0], "/TransactionBlock/event"));

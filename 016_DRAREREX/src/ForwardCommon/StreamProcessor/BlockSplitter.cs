@@ -95,6 +95,7 @@ namespace ForwardCommon.StreamProcessor
                         OnDataReady(this, new DataReadyArgs(dat));
                     }
                 }
+                _buffer.Clear();
             }
         }
     }

@@ -61,6 +61,7 @@ namespace ForwardCommon.StreamProcessor
                         OnDataReady(this, new DataReadyArgs(block));
                     }
                 }                
+                _buffer.Clear();
             }
         }
 

@@ -55,8 +55,7 @@ namespace ForwardCommon.StreamProcessor
                 _buffer.Clear();
                 _buffer.AddRange(_startFinder.GetPattern());
             }
-            // An end marker seen outside a block still fires with whatever the buffer last held,
-            // since the buffer is only cleared on a start match.
+            // The buffer is emptied after each end marker, so one seen outside a block fires nothing.
             if(endMatch)
             {
                 _writing = false;
@@ -73,6 +72,7 @@ namespace ForwardCommon.StreamProcessor
                         OnDataReady(this, new DataReadyArgs(data));
                     }
                 }
+                _buffer.Clear();
             }
         }
     }
