@@ -14,7 +14,7 @@ namespace DRAREREX.Misc
 		public T Data { get; private set; }
 		public override string ToString()
 		{
-			return Data.ToString();
+			return Data == null ? string.Empty : Data.ToString();
 		}
 	}
 }

@@ -35,9 +35,8 @@ namespace DRAREREX.Misc
 		/// <returns>Содержимое объекта в виде сроки.</returns>
 		public override string ToString()
 		{
-			// Throws NullReferenceException when Data is null, since ToString is called on it
-			// directly.
-			return Data.ToString();
+			// Null data gives an empty string.
+			return Data == null ? string.Empty : Data.ToString();
 		}
 
 		#endregion

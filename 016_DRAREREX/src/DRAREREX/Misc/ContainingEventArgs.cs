@@ -22,7 +22,7 @@ namespace DRAREREX.Misc
         /// <returns>Строковое представление данных</returns>
         public override string ToString()
         {
-            return Data.ToString();
+            return Data == null ? string.Empty : Data.ToString();
         }
     }
 }

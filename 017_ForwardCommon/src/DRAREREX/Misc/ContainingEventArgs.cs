@@ -17,7 +17,7 @@ namespace DRAREREX.Misc
 
         public override string ToString()
         {
-            return Data.ToString();
+            return Data == null ? string.Empty : Data.ToString();
         }
     }
 }

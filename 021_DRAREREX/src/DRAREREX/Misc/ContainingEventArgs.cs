@@ -15,8 +15,8 @@ namespace DRAREREX.Misc
 
         public override string ToString()
         {
-            // This throws NullReferenceException when Data is null.
-            return Data.ToString();
+            // Null data gives an empty string.
+            return Data == null ? string.Empty : Data.ToString();
         }
     }
 }
