@@ -92,6 +92,8 @@ namespace NurseCall.Tests
                 Assert.Equal(new byte[] { 3, NAK }, line.Answer(2));
                 line.Feed(Poll);
                 Assert.Equal(new[] { EOT }, line.Answer(1));
+                line.Feed("3\u0005" + Poll); // a poll of another station first
+                Assert.Equal(new[] { EOT }, line.Answer(1));
                 line.Feed(Selection);
                 Assert.Equal(new[] { ACK }, line.Answer(1));
                 line.Feed(Frame("1", "1234"));

@@ -152,6 +152,10 @@ namespace Espa.Implementation
                 enqEspaCommand.Clear();
                 return StartTransmission(master);
             }
+            // Only the control station's address alone can begin a selection; the addresses of any
+            // other poll not meant for this station are cleared, so they are not carried into the next.
+            if (enqEspaCommand != null && (enqEspaCommand.SlaveStation != null || !stringsEqual(enqEspaCommand.MasterStation, _controlStation)))
+                enqEspaCommand.Clear();
             return null;
         }
 
