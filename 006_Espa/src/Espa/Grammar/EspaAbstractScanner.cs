@@ -66,11 +66,15 @@ namespace Espa.Grammar
             {
                 _stream.Pop();
                 // When Fill fails, control falls through to the error path below, which pops one
-                // more byte and reports ERR.
+                // more byte and reports ERR; a Fill ended by the exit has no byte left to pop.
                 if (lexers.Fill(_stream))
                 {
                     yylval = lexers.Value;
                     return lexers.Tokens;
+                }
+                if (_stream.IsClosed)
+                {
+                    return (int)Tokens.EOF;
                 }
             }
             else

@@ -46,11 +46,12 @@ namespace Espa.Implementation
         }
         /// <summary>
         /// The byte after ETX is taken as part of the token and kept as its decimal value, e.g.
-        /// 0x41 becomes "65".
+        /// 0x41 becomes "65"; Fill fails when the stream exits before that byte arrives.
         /// </summary>
         public override bool Fill(IEspaStream stream)
         {
             Value = String.Format("{0}", stream.Peek());
+            if (stream.IsClosed) return false;
             stream.Pop();
             return base.Fill(stream);
         }
