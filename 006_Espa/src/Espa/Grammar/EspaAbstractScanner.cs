@@ -92,9 +92,8 @@ namespace Espa.Grammar
                 }
             }
             _stream.Pop();
-            // Appends the decimal value of the skipped byte to the previous value, so consecutive
-            // errors build up one string, e.g. bytes 7 then 8 give "78".
-            yylval += String.Format("{0}", bcmd);
+            // An ERR token's value is the decimal value of the skipped byte, e.g. byte 7 gives "7".
+            yylval = String.Format("{0}", bcmd);
             return (int)Tokens.ERR;
         }
 
