@@ -195,8 +195,8 @@ namespace Espa.Implementation
         {
             if (_connector != null)
             {
-                // OnStarted and OnStopped stay subscribed here, so a later start event can create
-                // a parser again.
+                _connector.OnStarted -= new EventHandler(_connector_OnStarted);
+                _connector.OnStopped -= new EventHandler(_connector_OnStopped);
                 _connector.OnDataReceived -= new ContainingEventHandler<object>(_connector_OnDataReceived);
                 _connector = null;
             }
