@@ -79,6 +79,10 @@ namespace Espa
                 _exitEvent.Set();
                 _threadCompleteEvent.WaitOne();
             }
+            _worker.Dispose();
+            _receiveEvent.Close();
+            _exitEvent.Close();
+            _threadCompleteEvent.Close();
         }
 
         #endregion
