@@ -423,15 +423,29 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 			}
 			this.time_s = DateTime.Now.Ticks;
 			
-			// The lists read the sources without taking _lock.
-			var farms = (from s in _remoteSources
+			// The lists read a copy of the sources taken under _lock, which Delete holds while it
+			// clears them.
+			List<RemoteSourceStatus> sources;
+			bool locked = false;
+			object t = null;
+			try
+			{
+				Monitor.Enter(t = _lock, ref locked);
+				sources = _remoteSources.ToList();
+			}
+			finally
+			{
+				if (locked)
+					Monitor.Exit(t);
+			}
+			var farms = (from s in sources
 						 where !s.Active
 						 select string.Format("{0}|LastSuccess-{1}|LastFail-{2}(next{3}) ", s.Slave, s.LastSuccessTime.TimeOfDay, s.LastFailTime.TimeOfDay, s.NextTime.TimeOfDay)).ToList();
 			// Holds every inactive or idle source, so inactive ones also appear under Disabled.
-			var stoppedF = (from s in _remoteSources
+			var stoppedF = (from s in sources
 						  where !s.Active || !s.IsRunning
 						  select string.Format("{0}|LastSuccess-{1}|LastFail-{2}(next{3}) ", s.Slave, s.LastSuccessTime.TimeOfDay, s.LastFailTime.TimeOfDay, s.NextTime.TimeOfDay)).ToList();
-			var runningF = (from s in _remoteSources
+			var runningF = (from s in sources
 						   where s.Active && s.IsRunning
 						   select string.Format("{0}|LastSuccess-{1}|LastFail-{2}(next{3}) ", s.Slave, s.LastSuccessTime.TimeOfDay, s.LastFailTime.TimeOfDay, s.NextTime.TimeOfDay)).ToArray();
 
