@@ -307,6 +307,24 @@ namespace PosAggregator
 
 		private void startNextAggregation(RemoteSourceStatus item)
 		{
+			object t0 = null;
+			bool locked0 = false;
+			try
+			{
+				Monitor.Enter(t0 = _lock, ref locked0);
+				// Rechecked and marked running under the lock before the work is queued: another
+				// timer may have started the item meanwhile, and the armTimer calls below skip it.
+				if (item != null && item.IsRunning)
+					item = null;
+				else if (item != null)
+					item.IsRunning = true;
+			}
+			finally
+			{
+				if (locked0)
+					Monitor.Exit(t0);
+			}
+
 			if (null != item)
 				_logAboutNoItemForAggregationDisabled = false;
 
@@ -318,9 +336,6 @@ namespace PosAggregator
 
 			if (item != null)
 			{
-				// Marked running before the work is queued, so the armTimer call below skips this
-				// source.
-				item.IsRunning = true;
 				ThreadPool.QueueUserWorkItem(o =>
 				{
 					try
