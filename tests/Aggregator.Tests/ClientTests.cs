@@ -95,6 +95,26 @@ namespace Aggregator.Tests
         }
 
         [Fact]
+        public void Dispose_StopsTheSchedule()
+        {
+            var runner = new ScriptedRunner();
+            TestRunner.Use(runner);
+            var client = newClient();
+            try
+            {
+                client.Setup(Messages.Setup("1", 0, Messages.Server("due", "", 60)));
+                client.Dispose();
+
+                string slave;
+                Assert.False(runner.Runs.TryTake(out slave, TimeSpan.FromSeconds(8)));  // due after 5 s
+            }
+            finally
+            {
+                client.Delete();
+            }
+        }
+
+        [Fact]
         public void Failures_RaiseTheTimeoutBy60sUpToTheLimit()
         {
             var status = new RemoteSourceStatus { Timeout = Constants.LIMIT_IMPACT_SLAVE_TIMEOUT - 30 };

@@ -519,6 +519,7 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 		
 		public override void Dispose()
 		{
+			stopTimer();
 			// Cancels the worker, wakes it from its wait, then blocks until it signals its loop
 			// has ended.
 			if (_clearWorker.IsBusy)
