@@ -307,7 +307,7 @@ namespace DRAREREX.Framework.Utility.Logging
 
             if (!string.IsNullOrEmpty(this.m_ConfigFile) && System.IO.File.Exists(this.m_ConfigFile))
 			{
-                log4net.Config.XmlConfigurator.ConfigureAndWatch(new System.IO.FileInfo(this.m_ConfigFile));
+                log4net.Config.XmlConfigurator.ConfigureAndWatch(this._logger.Logger.Repository, new System.IO.FileInfo(this.m_ConfigFile));
 			}
         }
 
