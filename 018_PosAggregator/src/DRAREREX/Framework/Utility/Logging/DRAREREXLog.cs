@@ -317,7 +317,7 @@ namespace DRAREREX.Framework.Utility.Logging
 			{
 				this.ConversionPattern = conversion.Debug;
 				this.ReConfigure();
-				this._logger.Debug(logEntry);
+				this._logger.Debug(logEntry + Environment.NewLine);
 			}
         } 
 		public void Debug(Exception t, object logEntry)
