@@ -50,6 +50,7 @@ public class MixForwardTests
             Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0 && all.Connections > 0), "forwards not connected");
             Assert.True(run.Started("'UDP' server at port 17020"), "not started: " + run.WindowLog());
 
+            terminal.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, 17020));   // an empty datagram stops no receiving
             byte[] data = Encoding.ASCII.GetBytes(Event100 + Event101);
             terminal.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, 17020));
 

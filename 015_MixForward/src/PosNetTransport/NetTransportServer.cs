@@ -240,7 +240,8 @@ public class NetTransportServer
 		catch(SocketException se)
 		{	
 			// 10054 (connection reset) counts as a disconnect. For TCP the socket is reported and
-			// dropped from the map. Other errors go to OnTransportError.
+			// dropped from the map. UDP has no connection to lose (a reset or an empty datagram),
+			// so the next datagram is awaited. Other errors go to OnTransportError.
 			if(se.ErrorCode==10054)
 			{
 				if(ProtocolType == ProtocolType.Tcp){
@@ -253,6 +254,8 @@ public class NetTransportServer
 							m_workerSocketMap.Remove(theSockId.m_currentSocket);   
 						}
 					}
+				}else if(ProtocolType == ProtocolType.Udp){
+					WaitForData(theSockId.m_currentSocket);
 				}
 			}else{
 				if(OnTransportError != null){
