@@ -27,6 +27,15 @@ public class MixForwardTests
         using (var run = new MixForwardRun(MixForwardRun.Config("TCP", 17010, 17011, 17012)))
         {
             Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0 && all.Connections > 0), "forwards not connected");
+            Assert.True(run.Started("'TCP' server at port 17010"), "not started: " + run.WindowLog());
+            // Clients that reset as soon as they connect stop no accepting.
+            for (int i = 0; i < 3; i++)
+            {
+                using (var reset = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { LingerState = new LingerOption(true, 0) })
+                {
+                    reset.Connect(IPAddress.Loopback, 17010);
+                }
+            }
             using (TcpClient terminal = run.ConnectTerminal(17010))
             {
                 Thread.Sleep(300);

@@ -139,12 +139,13 @@ public class NetTransportServer
 	private void OnClientConnect(IAsyncResult asyn)
 	{ 
 		// Stop closes the socket and nulls it, which still fires this callback. Returning here
-		// ends the accept loop.
-		if(m_mainSocket == null) return;
+		// ends the accept loop. The socket is read once, as Stop may null it meanwhile.
+		System.Net.Sockets.Socket listener = m_mainSocket;
+		if(listener == null) return;
 		System.Net.Sockets.Socket soc;
 		try 
 		{ 
-			soc = m_mainSocket.EndAccept (asyn);
+			soc = listener.EndAccept (asyn);
 			IPEndPoint pt = (IPEndPoint)soc.RemoteEndPoint;		
 			// The connected handler runs before the socket is tracked and before its first receive
 			// is posted.
@@ -155,9 +156,9 @@ public class NetTransportServer
 				m_workerSocketMap.Add(soc,0);   
 			}
 			WaitForData(soc);     	
-			// The next accept is posted only after a successful accept. Any exception above ends
-			// accepting.
-			m_mainSocket.BeginAccept(new AsyncCallback (OnClientConnect), null);
+			// The next accept is posted after the accepted socket is set up; a socket error above
+			// posts it too, a closed listener ends accepting.
+			listener.BeginAccept(new AsyncCallback (OnClientConnect), null);
 		} 
 		catch(ObjectDisposedException )
 		{ 
@@ -167,6 +168,11 @@ public class NetTransportServer
 		{
 			if(OnTransportError != null){
 				OnTransportError(se);
+			}
+			// A client that failed while it was accepted ends no accepting for the others.
+			try{
+				listener.BeginAccept(new AsyncCallback (OnClientConnect), null);
+			}catch(ObjectDisposedException){
 			}
 		} 
     } 
