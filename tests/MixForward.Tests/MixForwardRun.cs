@@ -149,6 +149,7 @@ class Device : IDisposable
     readonly StringBuilder _received = new StringBuilder();
     readonly List<TcpClient> _clients = new List<TcpClient>();
     readonly Thread _thread;
+    int _closed;
 
     public Device(int port)
     {
@@ -161,6 +162,12 @@ class Device : IDisposable
     public int Connections
     {
         get { lock (_clients) { return _clients.Count; } }
+    }
+
+    /// <summary>Connections MixForward has not closed.</summary>
+    public int Open
+    {
+        get { lock (_clients) { return _clients.Count - _closed; } }
     }
 
     public string Received
@@ -204,6 +211,10 @@ class Device : IDisposable
         }
         catch (Exception)
         {
+        }
+        lock (_clients)
+        {
+            _closed++;
         }
     }
 

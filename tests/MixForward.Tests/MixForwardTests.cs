@@ -89,6 +89,19 @@ public class MixForwardTests
     }
 
     [Fact]
+    public void ReusedForwardIdClosesTheReplacedConnection()
+    {
+        using (var first = new Device(17061))
+        using (var pos7 = new Device(17062))
+        using (var run = new MixForwardRun(MixForwardRun.Config("TCP", "  <ServerPort>17060</ServerPort>", "MiniPosPlugin", "POS7", 17061, "POS7", 17062)))
+        {
+            Assert.True(MixForwardRun.WaitUntil(() => pos7.Connections > 0), "forward not connected");
+            Thread.Sleep(500);
+            Assert.True(MixForwardRun.WaitUntil(() => first.Open == 0), "the replaced forward is still connected");
+        }
+    }
+
+    [Fact]
     public void TerminalLogRollsToBakAtLogFileMaxSize()
     {
         using (var pos7 = new Device(17031))

@@ -28,11 +28,15 @@ namespace PosNetTransport
             }
         }
         /// <summary>
-        /// Reusing an id replaces the entry. The connection is started asynchronously, so a Send
-        /// right after Add finds the socket not yet connected and fails.
+        /// Reusing an id closes the entry's socket and replaces it. The connection is started
+        /// asynchronously, so a Send right after Add finds the socket not yet connected and fails.
         /// </summary>
         public void Add(string id, string ip, int port)
         {
+            if (m_socks.ContainsKey(id))
+            {
+                m_socks[id].Close();
+            }
             ClientSocket soc = new ClientSocket();
             soc.OnBeginConnect += new ClientSocket.OnBeginConnectHandler(OnBeginConnect_Sock);
             soc.OnConnected += new ClientSocket.OnConnectedHandler(OnConnected_Sock);
