@@ -205,7 +205,7 @@ class Device : IDisposable
             {
                 lock (_received)
                 {
-                    _received.Append(Encoding.Default.GetString(buffer, 0, n));
+                    _received.Append(Encoding.UTF8.GetString(buffer, 0, n));
                 }
             }
         }

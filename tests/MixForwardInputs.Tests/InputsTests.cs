@@ -189,18 +189,22 @@ public class InputsTests
     public void WebServiceJsonPostReachesTheDeviceAndIsAnswered()
     {
         using (var all = new Device(17141))
-        using (var run = new MixForwardRun(MixForwardRun.Config("WEBSERVICE", "  <ServerPort>17140</ServerPort>", "JsonPlugin", "*", 17141), new[] { "JsonPlugin.dll" }))
+        // LANG=C: a code page other than UTF-8 (ASCII under Mono), as Windows' ANSI code page.
+        using (var run = new MixForwardRun(MixForwardRun.Config("WEBSERVICE", "  <ServerPort>17140</ServerPort>", "JsonPlugin", "*", 17141), new[] { "JsonPlugin.dll" },
+            new Dictionary<string, string> { { "LANG", "C" } }))
         {
             Assert.True(run.Started("'WEBSERVICE' server at port 17140"), run.WindowLog());
 
             using (var client = new WebClient())
             {
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                string answer = client.UploadString("http://127.0.0.1:17140/PosEvent", "{\"Item\":\"Cola\"}");
+                string answer = client.UploadString("http://127.0.0.1:17140/PosEvent", "{\"Item\":\"Cola\",\"Name\":\"\\u0427\\u0430\\u0439\"}");
                 Assert.Contains("\"Success\":true", answer);
             }
 
             Assert.True(MixForwardRun.WaitUntil(() => all.Received.Contains("<Item>Cola</Item>")), "forwarded: " + all.Received + run.WindowLog());
+            // The XML declares utf-8 and is sent so.
+            Assert.True(MixForwardRun.WaitUntil(() => all.Received.Contains("<Name>Чай</Name>")), "forwarded: " + all.Received);
             Assert.False(run.HasExited);
         }
     }

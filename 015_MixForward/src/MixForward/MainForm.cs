@@ -643,19 +643,19 @@ namespace MixForward
                         xw.Formatting = Formatting.Indented;
                         xml.Save(xw);
                         // A StringWriter always reports UTF-16, so the saved declaration says
-                        // utf-16; the replace makes it declare utf-8 instead.
-                        sendStringToClient(clientId, Environment.NewLine + sw.ToString().Replace("utf-16", "utf-8"));
+                        // utf-16; the replace makes it declare utf-8 instead, as it is sent.
+                        sendStringToClient(clientId, Environment.NewLine + sw.ToString().Replace("utf-16", "utf-8"), Encoding.UTF8);
                     }
                 }
             }
         }
 
-        void sendStringToClient(string clientId, string data)
+        void sendStringToClient(string clientId, string data, Encoding encoding = null)
         {
             if (!String.IsNullOrEmpty(clientId) && !String.IsNullOrEmpty(data))
             {
                 writeLog(LogWindow.RU, String.Format("Send XML to device <{0}> {1}{2}", clientId, Environment.NewLine, data));
-                m_Clients.Send(clientId, Encoding.Default.GetBytes(data));
+                m_Clients.Send(clientId, (encoding ?? Encoding.Default).GetBytes(data));
             }
             else
             {
