@@ -335,7 +335,10 @@ namespace MixForward
                 // same id recreates it.
                 if(m_dicClientLoggers.ContainsKey(szLogger))
                 {
-                    m_dicClientLoggers[szLogger].Close();
+                    if (m_dicClientLoggers[szLogger] != null)
+                    {
+                        m_dicClientLoggers[szLogger].Close();
+                    }
                     m_dicClientLoggers.Remove(szLogger);
                 }
             }
@@ -464,8 +467,9 @@ namespace MixForward
             {
                 _reallyClose = true;
                 // Marks the close as real so FormClosing does not cancel it by hiding the window
-                // during session end.
+                // during session end; the non-zero result lets the session end.
                 Close();
+                m.Result = (IntPtr)1;
                 return;
             }
             base.WndProc(ref m);

@@ -47,11 +47,13 @@ public class NetTransportServer
 			m_mainSocket.Close();
 			m_mainSocket = null;
 		}
-		foreach(KeyValuePair<Socket, Int32> de in m_workerSocketMap)
-		{
-			de.Key.Close();
+		lock(this){
+			foreach(KeyValuePair<Socket, Int32> de in m_workerSocketMap)
+			{
+				de.Key.Close();
+			}
+			m_workerSocketMap.Clear();
 		}
-		m_workerSocketMap.Clear();
 	}
 	/// <summary>
 	/// Returns Unknown once Stop has nulled or closed the main socket. Callbacks that arrive after
@@ -105,6 +107,7 @@ public class NetTransportServer
 			}
 			return true;
 		}catch(SocketException se) {
+			if(m_mainSocket != null) m_mainSocket.Close();
 			if(OnTransportError != null){
 				OnTransportError(se);
 			}
@@ -245,9 +248,9 @@ public class NetTransportServer
 		}
 		catch(SocketException se)
 		{	
-			// 10054 (connection reset) counts as a disconnect. For TCP the socket is reported and
-			// dropped from the map. UDP has no connection to lose (a reset or an empty datagram),
-			// so the next datagram is awaited. Other errors go to OnTransportError.
+			// 10054 (connection reset) counts as a disconnect. For TCP the socket is reported,
+			// dropped from the map and closed. UDP has no connection to lose (a reset or an empty
+			// datagram), so the next datagram is awaited. Other errors go to OnTransportError.
 			if(se.ErrorCode==10054)
 			{
 				if(ProtocolType == ProtocolType.Tcp){
@@ -260,6 +263,7 @@ public class NetTransportServer
 							m_workerSocketMap.Remove(theSockId.m_currentSocket);   
 						}
 					}
+					theSockId.m_currentSocket.Close();
 				}else if(ProtocolType == ProtocolType.Udp){
 					WaitForData(theSockId.m_currentSocket);
 				}
