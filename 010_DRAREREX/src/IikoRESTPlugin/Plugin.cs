@@ -49,6 +49,7 @@ namespace IikoRESTPlugin
 		public bool Start()
 		{
 			Stop();
+			_running = true;
 			// One-shot timer; onTimer re-arms it after each poll so polls never overlap.
 			_timer.Change(_settings.RequestInterval, Timeout.Infinite);
 			return true;
@@ -56,7 +57,10 @@ namespace IikoRESTPlugin
 		
 		public void Stop()
 		{
-			_timer.Change(Timeout.Infinite, Timeout.Infinite);
+			lock( _timer ) {
+				_running = false;
+				_timer.Change(Timeout.Infinite, Timeout.Infinite);
+			}
 			disconnected();
 		}
 		
@@ -71,7 +75,10 @@ namespace IikoRESTPlugin
 		}
 		
 		public void Dispose()
-		{ }
+		{
+			Stop();
+			_timer.Dispose();
+		}
 		
 		#region private
 		
@@ -123,8 +130,9 @@ namespace IikoRESTPlugin
 				// Any failure drops the token, so the next tick signs in again.
 				disconnected();
 			}
-			// Re-armed even after errors so polling carries on.
-			_timer.Change(_settings.RequestInterval, Timeout.Infinite);
+			// Re-armed even after errors so polling carries on, unless Stop came meanwhile.
+			lock( _timer )
+				if( _running ) _timer.Change(_settings.RequestInterval, Timeout.Infinite);
 		}
 		
 		private bool checkConnection()
@@ -280,6 +288,7 @@ namespace IikoRESTPlugin
 		
 		private IIikoService _service;
 		private Timer _timer;
+		private bool _running;
 		
 		private string _token;
 		private bool _connected;
