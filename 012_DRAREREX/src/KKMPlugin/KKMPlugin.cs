@@ -66,10 +66,11 @@ namespace KKMPlugin
         public KKMPlugin()
         {
             var serializer = new XmlSerializer(typeof(PacketInfoCollection));
-            // The reader is never disposed. The constructor throws if kkm.xml is missing next to
-            // the assembly or if two packets share an Id.
-            var reader = new StreamReader(Path.Combine(folder, KKM_XML));
-            var data = (PacketInfoCollection)serializer.Deserialize(reader);
+            // The constructor throws if kkm.xml is missing next to the assembly or if two packets
+            // share an Id.
+            PacketInfoCollection data;
+            using (var reader = new StreamReader(Path.Combine(folder, KKM_XML)))
+                data = (PacketInfoCollection)serializer.Deserialize(reader);
             foreach (var item in data.Collection)
             {
                 // The Fields string is split on ';' in order, so the n-th name labels the n-th

@@ -44,9 +44,9 @@ namespace KKMPlugin
             for (var m = _regex.Match(value); m.Success; m = m.NextMatch()) 
             {
                 var hex = m.Groups["val"].Value;
-                // ASCII decoding turns bytes above 0x7F into '?'; for example "&41" becomes "A".
+                // Each code is a Windows-1251 byte; for example "&41" becomes "A" and "&C0" "А".
                 var b1 = Convert.ToByte(hex, 16);
-                var ch = Encoding.ASCII.GetString(new [] { b1 });
+                var ch = Encoding.GetEncoding(1251).GetString(new [] { b1 });
                 hex = "&"+hex;
                 dict[hex] = ch;
             }
