@@ -199,30 +199,30 @@ namespace MiniPosPlugin
 
                 eventData = addNextParams(eventData, "Total", paramValueCollection);
 
-                // Change is Amount minus Total, e.g. Amount "100.00" and Total "87.50" give 12.5.
+                // Change is Amount minus Total, e.g. Amount "100.00" and Total "87.50" give 12.50.
                 // If either value is missing or unparsable, Payback is 0.
-                float amount;
-                float total;
-                float payback = 0;
+                decimal amount;
+                decimal total;
+                decimal payback = 0;
 
                 // The invariant culture with only a decimal point allowed means "87.50" parses,
                 // but "87,50", a sign or thousands separators do not.
                 System.Globalization.NumberFormatInfo numberFormatterInfo = System.Globalization.NumberFormatInfo.InvariantInfo;
                 if (
-                    Single.TryParse(
+                    Decimal.TryParse(
                         paramValueCollection["Amount"],
                         System.Globalization.NumberStyles.AllowDecimalPoint,
                         numberFormatterInfo,
                         out amount)
                     &&
-                    Single.TryParse(
+                    Decimal.TryParse(
                         paramValueCollection["Total"],
                         System.Globalization.NumberStyles.AllowDecimalPoint,
                         numberFormatterInfo,
                         out total))
                   payback = amount - total;
 
-                paramValueCollection["Payback"] = payback.ToString();
+                paramValueCollection["Payback"] = payback.ToString(numberFormatterInfo);
 
                 break;
 
