@@ -191,6 +191,10 @@ namespace ScheidtBachmannPlugin
                      _packet["TransmissionNo"], ts(_packet["Date"], _packet["Time"]), _packet["POSNr"], function == 11 ? _packet["SpecialText"] : string.Empty);
             }
 
+            if (packet.Length == 0)
+            {
+                return;
+            }
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(packet);
             if (OnDataReady != null)
@@ -206,6 +210,7 @@ namespace ScheidtBachmannPlugin
             _packet["02"] = "false";
             _packet["03"] = "false";
             _packet["04"] = "false";
+            _packet[SBConsts.SPECIAL_TEXT] = string.Empty;
             while (data.Length != 0)
             {
                 int size;
