@@ -69,7 +69,7 @@ namespace ThermalPlugin
 							}
 							catch (Exception e)
 							{
-								OnPosError(this, new PosErrorEventArgs(e));
+								OnPosError?.Invoke(this, new PosErrorEventArgs(e));
 							}
 						}
 						index = m.Index + m.Length;
@@ -80,16 +80,15 @@ namespace ThermalPlugin
 
 
 
-					// Drops one leading character per call while too much unmatched text has built
-					// up.
+					// Drops the oldest characters when too much unmatched text has built up.
 					if(_parserData.Length > MAX_PACKET)
 					{
-						_parserData.Remove(0, 1);
+						_parserData.Remove(0, _parserData.Length - MAX_PACKET);
 					}
 				}
 				catch (Exception e)
 				{
-					OnPosError(this, new PosErrorEventArgs(e));
+					OnPosError?.Invoke(this, new PosErrorEventArgs(e));
 				}
 			}
 		}

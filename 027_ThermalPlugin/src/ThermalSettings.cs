@@ -20,8 +20,8 @@ namespace ThermalPlugin
 					var path = Path.GetDirectoryName(Assembly.GetAssembly(typeof(ThermalConverter)).Location);
 					var fullPath = Path.Combine(path, "thermal_commands.xml");
 					XmlSerializer xs = new XmlSerializer(typeof(ThermalConfig));
-					StreamReader sr = new StreamReader(fullPath);
-					_config = (ThermalConfig)xs.Deserialize(sr);
+					using (StreamReader sr = new StreamReader(fullPath))
+						_config = (ThermalConfig)xs.Deserialize(sr);
 				}
 				return _config;
 			}
