@@ -145,7 +145,7 @@ namespace AlohaSpyPlugin
             return PostProcess(msg, doc, rootNode,
                 regexAM,
                 new KeyValuePair<string, Type>[] { 
-                MakeDoubleParam("card_type"), 
+                MakeStringParam("card_type"), 
                 MakeDoubleParam("total")});
         }
 

@@ -63,7 +63,7 @@ namespace RetalixPlugin
                     if (stop != 0)
                     {
                         string taw_data = m_buffer.Substring(start, stop - start);
-                        m_buffer = m_buffer.Remove(0, stop - 1);
+                        m_buffer = m_buffer.Remove(0, stop);
 
                         XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(StorePoint_PositiveEvent));
                         XmlReaderSettings settings = new XmlReaderSettings();
