@@ -70,6 +70,13 @@ public class PluginTests
     }
 
     [Fact]
+    public void KKMDecodesCyrillicCodes()
+    {
+        var c = new Chain("KKM").Feed("#CREP;1;1;a;b;c;POS1;&CA&CA&CC\r\n");
+        Assert.Equal("ККМ", X(Assert.Single(c.Out), "//Field7"));
+    }
+
+    [Fact]
     public void Micros9700EventLinesGoOutRawByEventId()
     {
         var c = new Chain("Micros9700Plugin").Feed("\u0002EVENT10842 OPEN\r\nnoise\r\nEVENT10807 X\n");
@@ -83,6 +90,23 @@ public class PluginTests
         var c = new Chain("MiniPosPlugin").Feed("SVC1;1;20260101120000;POS7;12;Ivan;1;100;55.00;\nSVC1;1;20260101120100;POS8;12;Ivan;2;100;10.00;\n");
         Assert.Equal(new[] { "POS7", "POS8" }, c.Out.Select(e => e.Key));
         Assert.Equal("POS7", X(c.Out[0], "//PosId"));
+    }
+
+    [Fact]
+    public void MiniPosPaybackIsExactAndWithAPointInAnyCulture()
+    {
+        var thread = System.Threading.Thread.CurrentThread;
+        var culture = thread.CurrentCulture;
+        thread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+        try
+        {
+            var c = new Chain("MiniPosPlugin").Feed("SVC1;13;20260101120000;POS7;12;Ivan;1;100;1;1000.00;987.30;\n");
+            Assert.Equal("12.70", X(Assert.Single(c.Out), "//Payback"));
+        }
+        finally
+        {
+            thread.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -179,6 +203,18 @@ public class PluginTests
         Assert.NotEmpty(c.Errors);
         Assert.Equal(4, c.Replies.Count);
         Assert.Equal("6", X(Assert.Single(c.Out), "//FunctionNumber"));
+    }
+
+    [Fact]
+    public void ScheidtBachmannSkipsAHeaderOnlyFrameAndSellsWithoutSpecialBlock()
+    {
+        var c = new Chain("ScheidtBachmann");
+        c.Feed(new[] { ENQ }).Feed(SBFrame("01023000114122026120000")).Feed(new[] { ENQ })
+            .Feed(SBFrame("01023000114122026120000" + "03079000100000000100001000000420001000000010,5000000000000001Cola              "));
+        Assert.Empty(c.Errors);
+        var e = Assert.Single(c.Out);
+        Assert.Equal("0001", e.Key);
+        Assert.Equal("2", X(e, "//FunctionNumber"));
     }
 
     static byte[] SimphonyFrame(params string[] fields) => Encoding.ASCII.GetBytes("\x01hdr\x02" + string.Join("\x1c", fields) + "\x03\x04");
