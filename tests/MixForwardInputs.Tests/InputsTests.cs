@@ -186,6 +186,34 @@ public class InputsTests
     }
 
     [Fact]
+    public void PluginIikoRestPollRunningAtStopStartsNoOther()
+    {
+        var rest = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 17133);
+        rest.Start();
+        try
+        {
+            // IikoREST as PluginServer drives it: Setup, Start, and Stop while a poll waits for its answer.
+            Type type = System.Reflection.Assembly.LoadFrom(Path.Combine(MixForwardRun.Out, "Protocols", "IikoRESTPlugin.dll")).GetType("IikoRESTPlugin.Plugin");
+            object plugin = Activator.CreateInstance(type, true);
+            Func<string, object[], object> call = (name, args) => type.GetMethod(name).Invoke(plugin, args);
+            call("Setup", new object[] { "<PluginSettings><BaseURL>http://127.0.0.1:17133/resto/api</BaseURL><Login>cashier</Login>"
+                + "<Password>secret</Password><RequestInterval>100</RequestInterval></PluginSettings>" });
+            call("Start", null);
+            var poll = rest.AcceptTcpClientAsync();
+            Assert.True(poll.Wait(MixForwardRun.Timeout), "no poll");
+            call("Stop", null);
+            poll.Result.Close();   // the poll fails and ends
+            Thread.Sleep(1000);
+            Assert.False(rest.Pending(), "polled after Stop");
+            call("Dispose", null);
+        }
+        finally
+        {
+            rest.Stop();
+        }
+    }
+
+    [Fact]
     public void WebServiceJsonPostReachesTheDeviceAndIsAnswered()
     {
         using (var all = new Device(17141))
