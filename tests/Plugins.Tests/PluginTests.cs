@@ -258,6 +258,18 @@ public class PluginTests
     }
 
     [Fact]
+    public void ThermalWithoutErrorHandlerGoesOnAfterAnUnknownCommand()
+    {
+        var info = new Chain("ThermalPlugin").Info;   // the chain loads the plug-ins; this one has no OnPosError handler
+        var thermal = (IPosPlugin2)MixForward.PluginLoader.Instance.GetPosTranslator("ThermalPlugin");
+        var functions = new System.Collections.Generic.List<string>();
+        thermal.OnDataReady += (s, e) => functions.Add(X(e, "//FunctionNumber"));
+        thermal.ProcessData(Encoding.ASCII.GetBytes("ZZ|x\n01|a\n"), info);
+        thermal.ProcessData(Encoding.ASCII.GetBytes("02|b\n"), info);
+        Assert.Equal(new[] { "1", "2" }, functions);
+    }
+
+    [Fact]
     public void ThermalTerminalsKeepTheirOwnPartialData()
     {
         // MixForward makes one plug-in per terminal: A's unfinished command must not take in B's.
