@@ -43,6 +43,12 @@ public class MixForwardTests
                 terminal.GetStream().Write(data, 0, data.Length);
 
                 Assert.True(MixForwardRun.WaitUntil(() => HasBoth(pos7.Received) && HasBoth(all.Received)), "forwarded: " + pos7.Received + "|" + all.Received);
+                // A result keyed '*' reaches the catch-all once.
+                data = Encoding.ASCII.GetBytes(Event100.Replace("POS7", "*").Replace(";100;", ";102;"));
+                terminal.GetStream().Write(data, 0, data.Length);
+                Assert.True(MixForwardRun.WaitUntil(() => all.Received.Contains("<DocId>102</DocId>")), "not forwarded: " + all.Received);
+                Thread.Sleep(500);
+                Assert.Equal(2, all.Received.Split(new[] { "<DocId>102</DocId>" }, StringSplitOptions.None).Length);
             }
             Assert.Contains("<PosId>POS7</PosId>", pos7.Received);
         }

@@ -90,7 +90,7 @@ public class InputsTests
         try
         {
             using (var t1 = new Device(17121))
-            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, true, true), "RetalixMSMQ", "T1", 17121), new[] { "RetalixMSMQPlugin.dll" }))
+            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, true, true), "RetalixMSMQ", "T1", 17121), new[] { "RetalixMSMQPlugin.dll", "RetalixMSMQPlugin.dll.config" }))
             {
                 Assert.True(MixForwardRun.WaitUntil(() => run.WindowLog().Contains("Connected client at " + path) || run.HasExited), run.WindowLog());
                 Send(path, "Cola");
@@ -120,7 +120,7 @@ public class InputsTests
             Send(path, "Stale");
             Thread.Sleep(1100);   // sent times carry whole seconds
             using (var t1 = new Device(17151))
-            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, false, false), "RetalixMSMQ", "T1", 17151), new[] { "RetalixMSMQPlugin.dll" }))
+            using (var run = new MixForwardRun(MixForwardRun.Config("MSMQ", MsmqSettings(path, false, false), "RetalixMSMQ", "T1", 17151), new[] { "RetalixMSMQPlugin.dll", "RetalixMSMQPlugin.dll.config" }))
             {
                 Assert.True(MixForwardRun.WaitUntil(() => run.WindowLog().Contains("Connected client at " + path) || run.HasExited), run.WindowLog());
                 Thread.Sleep(1100);

@@ -98,8 +98,9 @@ namespace PosNetTransport
                 OnTrySend(id);
             }
             bool b = true;
-            // The order matters: the terminal's destination is tried before the catch-all.
-            string[] aid = new string[2] { id, "*" };
+            // The order matters: the terminal's destination is tried before the catch-all, which
+            // is sent to once when it is the terminal's own id.
+            string[] aid = id == "*" ? new string[1] { id } : new string[2] { id, "*" };
             foreach (string k in aid) {
                 bool sent = true;
                 if (m_socks.ContainsKey(k)) {

@@ -145,7 +145,7 @@ public class NetTransportServer
 		// ends the accept loop. The socket is read once, as Stop may null it meanwhile.
 		System.Net.Sockets.Socket listener = m_mainSocket;
 		if(listener == null) return;
-		System.Net.Sockets.Socket soc;
+		System.Net.Sockets.Socket soc = null;
 		try 
 		{ 
 			soc = listener.EndAccept (asyn);
@@ -172,7 +172,8 @@ public class NetTransportServer
 			if(OnTransportError != null){
 				OnTransportError(se);
 			}
-			// A client that failed while it was accepted ends no accepting for the others.
+			// A client that failed while it was accepted is closed and ends no accepting for the others.
+			if(soc != null) soc.Close();
 			try{
 				listener.BeginAccept(new AsyncCallback (OnClientConnect), null);
 			}catch(ObjectDisposedException){
