@@ -27,7 +27,7 @@ namespace DRAREREX.Misc
         /// <summary>
         /// String description for data.
         /// </summary>
-        public override string ToString() { return Data.ToString(); }
+        public override string ToString() { return Data == null ? string.Empty : Data.ToString(); }
     }
 
 
