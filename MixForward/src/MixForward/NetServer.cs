@@ -33,8 +33,8 @@ namespace MixForward
             _port = port;
             _protocolType = protocolType;
             _multicastIp = multicastIp;
-            _server.OnClientConnected += new NetTransportServer.OnClientConnectedHanlder(onClientConnected);
-            _server.OnClientDisconnected += new NetTransportServer.OnClientDisconnectedHanlder(onClientDisconnected);
+            _server.OnClientConnected += new NetTransportServer.OnClientConnectedHandler(onClientConnected);
+            _server.OnClientDisconnected += new NetTransportServer.OnClientDisconnectedHandler(onClientDisconnected);
             _server.OnRawDataReceived += new NetTransportServer.OnRawDataReceivedHandler(onDataReceived);
             _server.OnTransportError += new NetTransportServer.OnTransportErrorHandler(onError);
         }

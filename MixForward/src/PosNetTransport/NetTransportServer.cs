@@ -30,8 +30,8 @@ public class NetTransportServer
 		}
 	}
 //=====================================================================
-	public delegate void OnClientConnectedHanlder     (Socket soc,IPEndPoint pt);
-	private OnClientConnectedHanlder m_clientConnected   ;
+	public delegate void OnClientConnectedHandler     (Socket soc,IPEndPoint pt);
+	private OnClientConnectedHandler m_clientConnected   ;
 	public int ClientCount
 	{
 		get
@@ -114,27 +114,27 @@ public class NetTransportServer
 		}
 		return false;
 	}
-	public event OnClientConnectedHanlder OnClientConnected
+	public event OnClientConnectedHandler OnClientConnected
 	{
 		// Lock-free combine. If another thread swapped the delegate between the read and the
 		// exchange, the loop retries with the new value.
 		add
 		{
-			OnClientConnectedHanlder pre;
-			OnClientConnectedHanlder cur = m_clientConnected;
+			OnClientConnectedHandler pre;
+			OnClientConnectedHandler cur = m_clientConnected;
 			do{
 				pre = cur;
-				OnClientConnectedHanlder aft = (OnClientConnectedHanlder)System.Delegate.Combine(pre,value);
+				OnClientConnectedHandler aft = (OnClientConnectedHandler)System.Delegate.Combine(pre,value);
 				cur = System.Threading.Interlocked.CompareExchange(ref m_clientConnected, aft, pre);
 			}while(cur != pre);			
 		}
 		remove
 		{
-			OnClientConnectedHanlder pre;
-			OnClientConnectedHanlder cur = m_clientConnected;
+			OnClientConnectedHandler pre;
+			OnClientConnectedHandler cur = m_clientConnected;
 			do{
 				pre = cur;
-				OnClientConnectedHanlder aft = (OnClientConnectedHanlder)System.Delegate.Remove(pre, value);
+				OnClientConnectedHandler aft = (OnClientConnectedHandler)System.Delegate.Remove(pre, value);
 				cur = System.Threading.Interlocked.CompareExchange(ref m_clientConnected, aft, pre);
 			}while(cur != pre);
 		}
@@ -205,8 +205,8 @@ public class NetTransportServer
 		  }
 		} 
 	} 
-	public delegate void OnClientDisconnectedHanlder     (Socket soc,IPEndPoint pt);
-	public  event OnClientDisconnectedHanlder   OnClientDisconnected;
+	public delegate void OnClientDisconnectedHandler     (Socket soc,IPEndPoint pt);
+	public  event OnClientDisconnectedHandler   OnClientDisconnected;
 	public delegate void OnRawDataReceivedHandler(Socket soc,byte[] values,int iRx,IPEndPoint pt);//接收数据委托
 	public  event OnRawDataReceivedHandler   OnRawDataReceived;//接收数据事件
 	public delegate void OnTransportErrorHandler (SocketException se);
