@@ -240,7 +240,7 @@ public class NetTransportServer
 				WaitForData(theSockId.m_currentSocket);
 			}
 			else{
-				throw new SocketException(10054);
+				throw new SocketException((int)SocketError.ConnectionReset);
 			}
 		}
 		catch (System.ObjectDisposedException) 
@@ -252,7 +252,7 @@ public class NetTransportServer
 			// 10054 (connection reset) counts as a disconnect. For TCP the socket is reported,
 			// dropped from the map and closed. UDP has no connection to lose (a reset or an empty
 			// datagram), so the next datagram is awaited. Other errors go to OnTransportError.
-			if(se.ErrorCode==10054)
+			if(se.ErrorCode==(int)SocketError.ConnectionReset)
 			{
 				if(ProtocolType == ProtocolType.Tcp){
 					IPEndPoint localIp = (IPEndPoint)theSockId.m_currentSocket.RemoteEndPoint;
