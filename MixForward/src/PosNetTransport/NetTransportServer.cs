@@ -255,9 +255,9 @@ public class NetTransportServer
 			if(se.ErrorCode==(int)SocketError.ConnectionReset)
 			{
 				if(ProtocolType == ProtocolType.Tcp){
-					IPEndPoint localIp = (IPEndPoint)theSockId.m_currentSocket.RemoteEndPoint;
+					IPEndPoint remoteIp = (IPEndPoint)theSockId.m_currentSocket.RemoteEndPoint;
 					if(OnClientDisconnected != null){
-						OnClientDisconnected(theSockId.m_currentSocket,localIp);	
+						OnClientDisconnected(theSockId.m_currentSocket,remoteIp);	
 					}
 					lock(this){
 						if(m_workerSocketMap.ContainsKey(theSockId.m_currentSocket)){
