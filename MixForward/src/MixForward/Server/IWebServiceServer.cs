@@ -12,16 +12,16 @@ namespace MixForward.Server
         /// </summary>
         [OperationContract]
         [WebInvoke(RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/PosEvent", Method="POST")]
-        Responce PosEventDefault(Stream stream);
+        Response PosEventDefault(Stream stream);
 
         [OperationContract]
         [WebInvoke(RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/PosEvent?content=json", Method = "POST")]
-        Responce PosEventJson(Stream stream);
+        Response PosEventJson(Stream stream);
 
         /// <summary>
         /// Has no OperationContract attribute, so WCF does not expose this operation.
         /// </summary>
         [WebInvoke(RequestFormat = WebMessageFormat.Xml, ResponseFormat = WebMessageFormat.Xml, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/PosEvent?content=xml", Method = "POST")]
-        Responce PosEventXml(Stream stream);
+        Response PosEventXml(Stream stream);
     }
 }

@@ -90,17 +90,17 @@ namespace MixForward.Server
 
         #region IWebServiceServer Members
 
-        public Responce PosEventDefault(Stream stream)
+        public Response PosEventDefault(Stream stream)
         {
             return posEvent(stream);
         }
 
-        public Responce PosEventJson(Stream stream)
+        public Response PosEventJson(Stream stream)
         {
             return posEvent(stream);
         }
 
-        public Responce PosEventXml(Stream stream)
+        public Response PosEventXml(Stream stream)
         {
             return posEvent(stream);
         }
@@ -121,7 +121,7 @@ namespace MixForward.Server
             return Name;
         }
 
-        Responce posEvent(Stream stream)
+        Response posEvent(Stream stream)
         {
             try
             {
@@ -142,12 +142,12 @@ namespace MixForward.Server
                 }
 
                 CSU.Call<ServerDataEventArgs>(this, OnDataReceived, new ServerDataEventArgs(clientId, clientId, data, new PluginAdditionalInfo() { Address = address, Terminal = clientId }));
-                return new Responce() { Success = true, Message = string.Format("OK {0}", data.Length) };
+                return new Response() { Success = true, Message = string.Format("OK {0}", data.Length) };
             }
             catch (Exception ex)
             {
                 onError(ex);
-                return new Responce() { Success = false, Message = ex.Message };
+                return new Response() { Success = false, Message = ex.Message };
             }
         }
 
@@ -169,7 +169,7 @@ namespace MixForward.Server
     /// The answer to a POST: whether the data was taken, and a message.
     /// </summary>
     [DataContract]
-    public class Responce
+    public class Response
     {
         [DataMember]
         public bool Success { get; set; }
