@@ -14,20 +14,20 @@ namespace MixForward
         {
             // The lookup table is rebuilt on every call; keys are the PortType constants and
             // matching is case-sensitive.
-            Dictionary<string, Func<MixForwardConfig, IServer>> m_ServerTypes = new Dictionary<string, Func<MixForwardConfig, IServer>>();
-            m_ServerTypes[PortType.RS232] = createComServer;
-            m_ServerTypes[PortType.UDP] = createNetServerUdp;
-            m_ServerTypes[PortType.MSMQ] = createMSMQServer;
-            m_ServerTypes[PortType.PLUGIN] = createPluginServer;
-            m_ServerTypes[PortType.WEBSERVICE] = createWebService;
+            Dictionary<string, Func<MixForwardConfig, IServer>> serverTypes = new Dictionary<string, Func<MixForwardConfig, IServer>>();
+            serverTypes[PortType.RS232] = createComServer;
+            serverTypes[PortType.UDP] = createNetServerUdp;
+            serverTypes[PortType.MSMQ] = createMSMQServer;
+            serverTypes[PortType.PLUGIN] = createPluginServer;
+            serverTypes[PortType.WEBSERVICE] = createWebService;
 
-            if (portType == null || !m_ServerTypes.TryGetValue(portType, out Func<MixForwardConfig, IServer> d))
+            if (portType == null || !serverTypes.TryGetValue(portType, out Func<MixForwardConfig, IServer> create))
             {
                 portType = PortType.TCPIP;
-                d = createNetServerTCP;
+                create = createNetServerTCP;
             }
 
-            return d(config);
+            return create(config);
         }
 
         /// <summary>
@@ -47,9 +47,9 @@ namespace MixForward
 
         private static IServer createComServer(MixForwardConfig config)
         {
-            RS232Settings rS232Settings = config.RS232Settings;
+            RS232Settings settings = config.RS232Settings;
             // DTR and RTS are stored as numbers; any value above zero turns the line on.
-            return new SerialPortServer(rS232Settings.PortName, rS232Settings.BaudRate, rS232Settings.DtrEnable > 0, rS232Settings.RtsEnable > 0);
+            return new SerialPortServer(settings.PortName, settings.BaudRate, settings.DtrEnable > 0, settings.RtsEnable > 0);
         }
 
         private static IServer createMSMQServer(MixForwardConfig config)
