@@ -27,7 +27,7 @@ namespace MixForward
         private bool m_bLoadSettings;
 
         private bool _reallyClose = false;
-        private FormWindowState _lastWindowTest;
+        private FormWindowState _lastWindowState;
 
         //! Window log
         private Log4NetRollingFile m_loggerWindows = new Log4NetRollingFile(LOGGER_WINDOWS_NAME);
@@ -442,7 +442,7 @@ namespace MixForward
         {
 
             this.Show();
-            this.WindowState = _lastWindowTest;
+            this.WindowState = _lastWindowState;
         }
 
         private void MainForm_Resize(object sender, EventArgs e)
@@ -451,7 +451,7 @@ namespace MixForward
             // hides the window.
             if (WindowState != FormWindowState.Minimized)
             {
-                _lastWindowTest = WindowState;
+                _lastWindowState = WindowState;
             }
 
             if (WindowState == FormWindowState.Minimized)
