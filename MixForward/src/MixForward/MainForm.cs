@@ -727,8 +727,7 @@ namespace MixForward
         {
             const int WM_VSCROLL = 0x0115;
             const int SB_PAGEBOTTOM = 7;
-            int wParam = SB_PAGEBOTTOM;
-            SendMessage(textBox.Handle, WM_VSCROLL, (IntPtr)wParam, IntPtr.Zero);
+            SendMessage(textBox.Handle, WM_VSCROLL, (IntPtr)SB_PAGEBOTTOM, IntPtr.Zero);
         }
 
         private void outputTextTimer_Tick(object sender, EventArgs e)
