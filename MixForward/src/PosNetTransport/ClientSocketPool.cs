@@ -97,11 +97,11 @@ namespace PosNetTransport
             {
                 OnTrySend(id);
             }
-            bool b = true;
+            bool allSent = true;
             // The order matters: the terminal's destination is tried before the catch-all, which
             // is sent to once when it is the terminal's own id.
-            string[] aid = id == "*" ? new string[1] { id } : new string[2] { id, "*" };
-            foreach (string k in aid) {
+            string[] ids = id == "*" ? new string[1] { id } : new string[2] { id, "*" };
+            foreach (string k in ids) {
                 bool sent = true;
                 if (m_socks.ContainsKey(k)) {
                     if (m_socks[k] != null && m_socks[k].IsConnected) {
@@ -124,7 +124,7 @@ namespace PosNetTransport
                 // told apart from a missing destination; only the destination that failed is named.
                 if (!sent)
                 {
-                    b = false;
+                    allSent = false;
                     ClientSocket soc = m_socks[k];
                     string str = string.Format("No connection with {0}:{1} for terminal '{2}'",soc.IpAddress,soc.Port,k);
                     if (OnSendError != null)
@@ -133,7 +133,7 @@ namespace PosNetTransport
                     }                    
                 }
             }
-            return b;
+            return allSent;
         }
         /// <summary>
         /// Detaches the pool's handlers before closing each socket, so closing raises no further
