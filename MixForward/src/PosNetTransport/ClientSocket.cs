@@ -67,7 +67,7 @@ namespace PosNetTransport
             get { return Math.Max(1, _pingTime) * 1000; }
         }
 
-        public void AsynConnect(string ip, int port)
+        public void AsyncConnect(string ip, int port)
         {
             IpAddress = ip;
             Port = port;

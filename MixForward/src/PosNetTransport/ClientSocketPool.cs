@@ -43,7 +43,7 @@ namespace PosNetTransport
             soc.OnDisconnected += new ClientSocket.OnDisconnectedHandler(OnDisconnected_Sock);
             soc.OnConnectError += new ClientSocket.OnConnectErrorHandler(OnClientConnectError_Sock);
             m_socks[id] = soc;
-            m_socks[id].AsynConnect(ip, port);
+            m_socks[id].AsyncConnect(ip, port);
         }
         public delegate void OnBeginConnectHandler(Socket soc, string ip, int port);
         public event OnBeginConnectHandler OnBeginConnect;
