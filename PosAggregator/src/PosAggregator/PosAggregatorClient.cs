@@ -39,7 +39,7 @@ namespace PosAggregator
         /// <summary>
         /// Ticks of the last source-state dump, used to log it at most every five minutes.
         /// </summary>
-        private long time_s = 0;
+        private long _lastTraceTicks = 0;
 
 		#region Events
 		private void onTaskStarted(RemoteSourceStatus s)
@@ -118,7 +118,6 @@ namespace PosAggregator
 		void clearWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
 			int days;
-			object t = null;
 			// Clears old data, then waits up to CLEAR_TIMEOUT (3 minutes) or until woken. Days is
 			// read under its own lock.
 			while (!_clearWorker.CancellationPending)
@@ -126,15 +125,14 @@ namespace PosAggregator
 				bool locked = false;
 				try
 				{
-					// Assigning t inside the call with a ref flag makes sure finally releases only
-					// a lock that was actually taken.
-					Monitor.Enter(t = _daysLock, ref locked);
+					// The ref flag makes sure finally releases only a lock that was actually taken.
+					Monitor.Enter(_daysLock, ref locked);
 					days = Days;
 				}
 				finally
 				{
 					if (locked)
-						Monitor.Exit(t);
+						Monitor.Exit(_daysLock);
 				}
 
 				try
@@ -158,10 +156,9 @@ namespace PosAggregator
 		private void stopTimer()
 		{
 			bool locked = false;
-			object t = null;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				if (_timer != null)
 				{
 					_timer.Dispose();
@@ -172,7 +169,7 @@ namespace PosAggregator
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 		}
 
@@ -190,10 +187,9 @@ namespace PosAggregator
 				Logger.WriteLog(string.Format("{0} next delay {1}", DateTime.Now, ms));
 			}
 			bool locked = false;
-			object t = null;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				stopTimer();
 				// With no sources no timer is armed, so scheduling stays idle until Setup runs
 				// again.
@@ -203,7 +199,7 @@ namespace PosAggregator
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 		}
 
@@ -215,23 +211,21 @@ namespace PosAggregator
 			// from a list being changed.
 			stopTimer();
 			bool locked1 = false;
-			object t1 = null;
 			try
 			{
-				Monitor.Enter(t1 = _daysLock, ref locked1);
+				Monitor.Enter(_daysLock, ref locked1);
 				Days = msg.GetParamAsInt32("days");
 			}
 			finally
 			{
 				if (locked1)
-					Monitor.Exit(t1);
+					Monitor.Exit(_daysLock);
 			}
 
 			bool locked2 = false;
-			object t2 = null;
 			try
 			{
-				Monitor.Enter(t2 = _lock, ref locked2);
+				Monitor.Enter(_lock, ref locked2);
 				// Replaces every status; run history and raised timeouts are reset to their
 				// starting values.
 				_remoteSources =
@@ -250,7 +244,7 @@ namespace PosAggregator
 			finally
 			{
 				if (locked2)
-					Monitor.Exit(t2);
+					Monitor.Exit(_lock);
 			}
 			armTimer();
 			// The first Setup starts the clear worker; later calls only wake it so the new Days is
@@ -263,34 +257,31 @@ namespace PosAggregator
 
 		private RemoteSourceStatus getNextItem()
 		{
-			object t = null;
 			bool locked = false;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				var runningCount = _remoteSources.Count(s => s.IsRunning) ;
 				// Returns null when the parallel limit is reached or no active source is idle;
 				// otherwise the idle active source due earliest.
-				var result = runningCount >= _parallelRunningLimitValue 
+				return runningCount >= _parallelRunningLimitValue 
 					? null 
 					: _remoteSources.Where(s => s.Active && !s.IsRunning)
 					.OrderBy(s => s.NextTime).FirstOrDefault();
-				return result;
 			}
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 		}
 
 		private TimeSpan getNextDelay(RemoteSourceStatus item)
 		{
-			object t = null;
 			bool locked = false;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				// Returns the time left when the item is due in the future; otherwise
 				// MINIMUM_TIMER_DELAY, so overdue and absent items are retried after a short
 				// pause.
@@ -299,7 +290,7 @@ namespace PosAggregator
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 		}
 
@@ -307,11 +298,10 @@ namespace PosAggregator
 
 		private void startNextAggregation(RemoteSourceStatus item)
 		{
-			object t0 = null;
 			bool locked0 = false;
 			try
 			{
-				Monitor.Enter(t0 = _lock, ref locked0);
+				Monitor.Enter(_lock, ref locked0);
 				// Rechecked and marked running under the lock before the work is queued: another
 				// timer may have started the item meanwhile, and the armTimer calls below skip it.
 				if (item != null && item.IsRunning)
@@ -322,7 +312,7 @@ namespace PosAggregator
 			finally
 			{
 				if (locked0)
-					Monitor.Exit(t0);
+					Monitor.Exit(_lock);
 			}
 
 			if (null != item)
@@ -342,29 +332,27 @@ namespace PosAggregator
 					{
 						// синхронизация
 						bool restoreFromFail;
-						object t = null;
 						bool locked1 = false;
 						try
 						{
-							Monitor.Enter(t = _lock, ref locked1);
+							Monitor.Enter(_lock, ref locked1);
 							// Read before the run, because success resets LastFailTime.
 							restoreFromFail = item.LastFailTime != DateTime.MinValue;
 						}
 						finally
 						{
 							if (locked1)
-								Monitor.Exit(t);
+								Monitor.Exit(_lock);
 						}
 						onTaskStarted(item);
 						IReplicateResult result = Runner.Run(item.Slave, item.ConnectionString);
 						// Completion is raised before the status is updated and the lock is
 						// released; handlers still see the old LastSuccessTime.
 						onTaskComplete(item, result, restoreFromFail);
-						object t2 = null;
 						bool locked2 = false;
 						try
 						{
-							Monitor.Enter(t2 = _lock, ref locked2);
+							Monitor.Enter(_lock, ref locked2);
 							item.LastSuccessTime = DateTime.Now;
 							item.LastFailTime = DateTime.MinValue;
 							item.IsRunning = false;
@@ -372,17 +360,16 @@ namespace PosAggregator
 						finally
 						{
 							if (locked2)
-								Monitor.Exit(t2);
+								Monitor.Exit(_lock);
 						}
 					}
 					catch (Exception ex)
 					{
 						onTaskFail(item, ex.Message);
-						object t2 = null;
 						bool locked2 = false;
 						try
 						{
-							Monitor.Enter(t2 = _lock, ref locked2);
+							Monitor.Enter(_lock, ref locked2);
 							item.LastFailTime = DateTime.Now;
 							// Failure pushes the next attempt back by the current, now larger
 							// Timeout.
@@ -392,7 +379,7 @@ namespace PosAggregator
 						finally
 						{
 							if (locked2)
-								Monitor.Exit(t2);
+								Monitor.Exit(_lock);
 						}
 					}
 					Logger.WriteLog("armTimer on task completion!!!");
@@ -432,28 +419,27 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 		private void traceRemoteSources()
 		{
 			// Throttled to one dump every five minutes.
-			if (this.time_s > DateTime.Now.AddMinutes(-5).Ticks)
+			if (this._lastTraceTicks > DateTime.Now.AddMinutes(-5).Ticks)
 			{
 				return;
 			}
-			this.time_s = DateTime.Now.Ticks;
+			this._lastTraceTicks = DateTime.Now.Ticks;
 			
 			// The lists read a copy of the sources taken under _lock, which Delete holds while it
 			// clears them.
 			List<RemoteSourceStatus> sources;
 			bool locked = false;
-			object t = null;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				sources = _remoteSources.ToList();
 			}
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
-			var farms = (from s in sources
+			var disabledF = (from s in sources
 						 where !s.Active
 						 select string.Format("{0}|LastSuccess-{1}|LastFail-{2}(next{3}) ", s.Slave, s.LastSuccessTime.TimeOfDay, s.LastFailTime.TimeOfDay, s.NextTime.TimeOfDay)).ToList();
 			// Holds every inactive or idle source, so inactive ones also appear under Disabled.
@@ -466,7 +452,7 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 
 			Logger.WriteLog(string.Format("Running {0}", string.Join("\n", runningF)));
 			Logger.WriteLog(string.Format("Stopped {0}", string.Join("\n", stoppedF)));
-			Logger.WriteLog(string.Format("Disabled {0}", string.Join("\n", farms)));
+			Logger.WriteLog(string.Format("Disabled {0}", string.Join("\n", disabledF)));
 		}
 
 		/// <summary>
@@ -477,10 +463,9 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 		{
 			Logger.WriteLog(string.Format("{0} PullData", DateTime.Now));
 			bool locked = false;
-			object t = null;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				DateTime now = DateTime.Now;
 				foreach (RemoteSourceStatus s in _remoteSources.Where(s => s.Active && !s.IsRunning))
 				{
@@ -492,7 +477,7 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 			armTimer();
 		}
@@ -501,17 +486,16 @@ Available threads: workerThreads {0}, completionPortThreads {1}", a, p);
 		{
 			Logger.WriteLog(string.Format("{0} Delete", DateTime.Now));
 			bool locked = false;
-			object t = null;
 			try
 			{
-				Monitor.Enter(t = _lock, ref locked);
+				Monitor.Enter(_lock, ref locked);
 				// With the list empty, later armTimer calls do not create a timer.
 				_remoteSources.Clear();
 			}
 			finally
 			{
 				if (locked)
-					Monitor.Exit(t);
+					Monitor.Exit(_lock);
 			}
 			stopTimer();
 		}
