@@ -34,7 +34,7 @@ namespace PosAggregator
 
         protected override int CoreObjectPort
         {
-            get { return 2245; }
+            get { return Constants.CONNECTION_PORT; }
         }
 
         /// <summary>
