@@ -20,11 +20,11 @@ namespace PosAggregator.BL
         {
             // The central database connection is read from the native helper under "POS". A failed
             // read hands PosStorage an empty string.
-            string slaveConnection =
+            string posConnection =
             DrarerexConnectionString.Get("POS" );
 
 
-            _posStorage = new PosStorage(slaveConnection);
+            _posStorage = new PosStorage(posConnection);
 
         }
 
