@@ -13,10 +13,10 @@ namespace PosAggregator
 		/// Строка подключения
 		/// </summary>
 		public string ConnectionString { get; set; }
+		public string Slave { get; set; }
 		/// <summary>
 		/// Timeout is the interval in seconds between runs; it grows after failures.
 		/// </summary>
-		public string Slave { get; set; }
 		public uint Timeout { get; set; }
 		public DateTime LastSuccessTime { get; set; }
 		public DateTime LastFailTime { get; set; }
