@@ -78,15 +78,13 @@ namespace DRAREREX.Framework.Utility.Logging
 
 		string GetConversionPattern(string pattern)
         {
-			string defaultConversion = this.Default;
-			
 			// A missing or empty entry falls back to Default.
 			if (this.ConversionPattern.ContainsKey(pattern) && !string.IsNullOrEmpty(this.ConversionPattern[pattern]))
 			{
 				return this.ConversionPattern[pattern];
 			}
 
-			return defaultConversion;
+			return this.Default;
         }
 
 		void SetConversionPattern(string pattern, string value)
@@ -130,7 +128,7 @@ namespace DRAREREX.Framework.Utility.Logging
 		{
 			// Setting "Service" yields the file "Service.LOG", and ActivateOptions reopens it at
 			// once.
-			get { return (((log4net.Appender.FileAppender)this.m_appender).File); }
+			get { return this.m_appender.File; }
 			set 
 			{
 				if (string.IsNullOrEmpty(value))
@@ -138,7 +136,7 @@ namespace DRAREREX.Framework.Utility.Logging
 					throw new ArgumentException();
 				}
 
-                ((log4net.Appender.FileAppender)this.m_appender).File = value + @".LOG";
+                this.m_appender.File = value + @".LOG";
                 this.m_appender.ActivateOptions();
             }
 		}
