@@ -58,7 +58,7 @@ namespace PosAggregator
                 };
             client.TaskComplete += (sender, e) =>
                                        {
-               string s = @"COMPLETE
+               string format = @"COMPLETE
                         Server         ={0}
                         Source         ={1}
                         User           ={2}
@@ -73,7 +73,7 @@ namespace PosAggregator
                         RestoreFromFail={11}";
 				   // Placeholders {0} to {11} must stay in step with the twelve arguments below,
 				   // or string.Format throws. Null counts are logged as 0.
-				   string s2 = string.Format(s, 
+				   string text = string.Format(format, 
                         e.Result.Server, 
                         e.Result.Source, 
                         e.Result.User, 
@@ -86,7 +86,7 @@ namespace PosAggregator
                         e.Result.MasterCount.GetValueOrDefault(), 
                         e.Result.StatusLogCount.GetValueOrDefault(), 
                         e.RestoreFromFail);
-				   this.WriteLine(s2);
+				   this.WriteLine(text);
 
 
                     Msg m = new Msg(client.Type, client.Id, "NOTIFY_COMPLETE");
