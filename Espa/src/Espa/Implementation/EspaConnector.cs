@@ -181,7 +181,7 @@ namespace Espa.Implementation
                 // Data outside an active transmission is rejected and is not raised as an event.
                 if (String.IsNullOrEmpty(MasterStation))
                     return new NakEspaCommand(NakEspaCommand.NakPrefix.InvalidMessage);
-                CSU.Call<IEspaCommand>(this, OnData, (IEspaCommand)data);
+                CSU.Call<IEspaCommand>(this, OnData, data);
                 return new AckEspaCommand();
             }
             return null; 

@@ -14,7 +14,7 @@ namespace QUT.GPGen.Parser
 
       public override LexLocation yylloc {
         get { return __yylloc; }
-        set { __yylloc = (LexLocation)value; }
+        set { __yylloc = value; }
       }
 
       protected virtual bool yywrap() { return true; }
