@@ -1,7 +1,7 @@
 namespace ComHelper
 {
-    // The native layouts Module1 works on, as in a 32-bit process. Module1 only passes them by
-    // pointer and reads them at fixed offsets; nothing in this library creates them.
+    // The native layouts NativeMethods works on, as in a 32-bit process. NativeMethods only passes
+    // them by pointer and reads them at fixed offsets; nothing in this library creates them.
 
     /// <summary>
     /// Handle at +24 (-1 when closed), last error at +28, comm errors at +32, event handles at +52/+72/+92.
@@ -11,7 +11,7 @@ namespace ComHelper
     }
 
     /// <summary>
-    /// The GCHandle of the ComHelper as an int (see Module1.CreateComHelperRoot).
+    /// The GCHandle of the ComHelper as an int (see NativeMethods.CreateComHelperRoot).
     /// </summary>
     internal struct ComHelperRoot
     {
@@ -45,10 +45,10 @@ namespace ComHelper
     {
     }
 
-    internal partial class Module1
+    internal partial class NativeMethods
     {
         /// <summary>
-        /// Runs in Close before the queues are purged. Module1's port has no reader of its own (the
+        /// Runs in Close before the queues are purged. The port here has no reader of its own (the
         /// reading is done by ComPortNative.SerialLayer), so there is nothing to stop.
         /// </summary>
         internal unsafe static void PrepareClose(CSerialPort* port)
@@ -60,7 +60,7 @@ namespace ComHelper
 namespace ComPortNative
 {
     /// <summary>
-    /// A CSerialPort followed by the ComHelperRoot at +96 (see Module1.OnDataReceived).
+    /// A CSerialPort followed by the ComHelperRoot at +96 (see NativeMethods.OnDataReceived).
     /// </summary>
     internal struct SerialPortImpl
     {

@@ -4,7 +4,7 @@ using System.Security;
 
 namespace ComHelper
 {
-    internal partial class Module1
+    internal partial class NativeMethods
     {
         [DllImport("KERNEL32.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, SetLastError = true)]
         [SuppressUnmanagedCodeSecurity]
