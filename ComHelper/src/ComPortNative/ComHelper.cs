@@ -81,7 +81,7 @@ namespace ComPortNative
         public unsafe void WriteMessage(byte[] pbytBufferSend)
         {
             IntPtr ip = System.Runtime.InteropServices.Marshal.AllocHGlobal(pbytBufferSend.Length);
-            System.Runtime.InteropServices.Marshal.Copy(pbytBufferSend, 0, ip, (int)pbytBufferSend.Length);
+            System.Runtime.InteropServices.Marshal.Copy(pbytBufferSend, 0, ip, pbytBufferSend.Length);
             byte* bp = (byte*)ip.ToPointer();
             m_Serial.WriteMessageT1(bp, (uint)pbytBufferSend.Length);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
@@ -100,8 +100,7 @@ namespace ComPortNative
         public string GetLastError()
         {
 
-            string retByte = m_Serial.GetLastError();
-            return retByte;
+            return m_Serial.GetLastError();
         }
 
         public unsafe void SetPostData(ORange_ProcessDataCallBack pPostData)
