@@ -123,7 +123,6 @@ namespace ComHelper
             GCHandle gcHandle = (GCHandle)handle;
             gcHandle.Free();
             *(int*)(root) = 0;
-            return;
         }
         /// <summary>
         /// The ComHelperRoot lives 96 bytes into the SerialPortImpl. The bytes are copied to a
@@ -132,7 +131,7 @@ namespace ComHelper
         internal unsafe static void OnDataReceived(ComPortNative.SerialPortImpl* impl, byte* buffer, uint dwLength)
         {
             byte[] data = new byte[(int)dwLength];
-            IntPtr source = new IntPtr((void*)buffer);
+            IntPtr source = new IntPtr(buffer);
             Marshal.Copy(source, data, 0, (int)dwLength);
             GetComHelper((ComHelperRoot*)((byte*)(impl) + 96)).ProcessData(data);
         }
@@ -198,7 +197,6 @@ namespace ComHelper
                 CloseHandle((void*)(*(int*)((byte*)(port) + 24)));
                 *(int*)((byte*)(port) + 24) = -1;
             }
-            return;
         }
         /// <summary>
         /// Every wrapper below follows the same pattern. It clears the stored error, calls the API
