@@ -48,8 +48,7 @@ namespace DRAREREX.Misc.Reflection {
     public static TAttribute GetAttribute<TAttribute>(this MemberInfo info) where TAttribute : Attribute {
       ParameterHelper.CheckNull(info);
       try {
-        var att = Attribute.GetCustomAttribute(info, typeof(TAttribute)) as TAttribute;
-        return att;
+        return Attribute.GetCustomAttribute(info, typeof(TAttribute)) as TAttribute;
       }
       catch(Exception ex) {
         ExceptionHelper.Trace(ex);
