@@ -48,8 +48,7 @@ namespace DRAREREX.Misc.Array {
     /// </summary>
     public static T[] RemoveAt<T>(this T[] array, int index) {
       ParameterHelper.CheckNull(array);
-      var list = array.Where((t, i) => index != i).ToList();
-      return list.ToArray();
+      return array.Where((t, i) => index != i).ToArray();
     }
 
     /// <summary>
