@@ -97,9 +97,8 @@ namespace DRAREREX.Misc
         /// <param name="param">Delegate argument.</param>
         public static void BeginInvoke<T>(Action<T> del, T param)
         {
-            // The cast picks the overload that takes a synchronizer; with null, the target of del
-            // is checked instead.
-            BeginInvoke((ISynchronizeInvoke)null, del, param);
+            // With no synchronizer given, the target of del is checked instead.
+            BeginInvoke(null, del, param);
         }
 
         /// <summary>
