@@ -45,12 +45,11 @@ namespace ForwardCommon.StreamProcessor
 				// read.
 				for (int i = start; i >= 0; i--)
 				{
-					if (((i == 0) 
-								|| this._matches[(i - 1)]))
+					if (i == 0 || this._matches[i - 1])
 					{
-						if ((b == this._pattern[i]))
+						if (b == this._pattern[i])
 						{
-							if ((i == (this._length - 1)))
+							if (i == this._length - 1)
 							{
 								System.Array.Clear(this._matches, 0, this._matches.Length);
 								return true;
