@@ -55,7 +55,7 @@ namespace ForwardCommon.StreamProcessor
             if (_length > 0)
             {
                 // Поиск
-                var maxMatch1 = _maxMatch + 1;
+                var start = _maxMatch + 1;
                 // _matches[i] is true when the last i + 1 bytes equal the first i + 1 pattern
                 // bytes. Only positions up to the previous best + 1 can become true, so the scan
                 // starts there and _maxMatch is rebuilt from this byte.
@@ -65,7 +65,7 @@ namespace ForwardCommon.StreamProcessor
                 // when position i is tested. With pattern {1, 2, 1, 3} and stream 1, 2, 1, 2, 1,
                 // 3, the mismatch at the fourth byte keeps the partial match 1, 2 begun at the
                 // third byte, and the sixth byte returns true.
-                for (var i = maxMatch1; i >= 0; i--)
+                for (var i = start; i >= 0; i--)
                 {
                     // Ищем с самого некорректного места = [maxMatch + 1]
 
