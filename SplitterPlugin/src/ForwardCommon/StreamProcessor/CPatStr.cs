@@ -29,11 +29,11 @@ namespace ForwardCommon.StreamProcessor
             {
                 // Only indices up to one past the longest live prefix can advance; for example
                 // with two bytes matched, indices 3 down to 0 are checked.
-                int tempCnt = _maxMatch + 1;
+                int start = _maxMatch + 1;
                 _maxMatch = 0;
 
                 // Walking downward reads each previous flag before this byte overwrites it.
-                for (int i = tempCnt; i >= 0; i--)
+                for (int i = start; i >= 0; i--)
                 {
                     if (i == 0 || _matches[i - 1])
                     {
