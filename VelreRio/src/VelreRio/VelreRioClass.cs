@@ -129,8 +129,7 @@ namespace VelreRio {
                         // XmlDocument the event requires.
                         xmlDoc.LoadXml(xml.ToString());
 
-                        var terminalId = rule.TerminalId;
-                        OnDataReady(this, new DataReadyEventArgs(terminalId, xmlDoc));
+                        OnDataReady(this, new DataReadyEventArgs(rule.TerminalId, xmlDoc));
                      }
                   }
                   else {
