@@ -116,12 +116,12 @@ namespace IikoRESTPlugin
 					// Each child of the root carrying a terminal element is passed to the host as
 					// its own document, keyed by terminal text.
 					foreach( XmlNode node in doc.FirstChild.ChildNodes ) {
-						XmlElement cardElem = node[TERMINAL_NODE];
-						if( cardElem != null ) {
+						XmlElement terminalElem = node[TERMINAL_NODE];
+						if( terminalElem != null ) {
 							// не работает XmlDocument.AppendChild(node) !!!
-							XmlDocument doc2 = new XmlDocument();
-							doc2.AppendChild(doc2.ImportNode(node, true));
-							OnDataReady(this, new DataReadyEventArgs(cardElem.InnerText, doc2));
+							XmlDocument eventDoc = new XmlDocument();
+							eventDoc.AppendChild(eventDoc.ImportNode(node, true));
+							OnDataReady(this, new DataReadyEventArgs(terminalElem.InnerText, eventDoc));
 						}
 					}
 				}
