@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Linq;
 using ForwardContracts;
 using DRAREREX.Misc;
-using JSON.Namespace;
 using JsonPlugin;
 
 namespace JsonPlugin

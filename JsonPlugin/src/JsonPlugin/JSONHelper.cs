@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Web.Script.Serialization;
 using System.Reflection;
 
-namespace JSON.Namespace
+namespace JsonPlugin
 {
 	/// <summary>
 	/// Описывает вспомогательные методы для конвертирования в Json.
