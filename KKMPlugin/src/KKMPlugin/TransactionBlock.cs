@@ -45,8 +45,8 @@ namespace KKMPlugin
             {
                 var hex = m.Groups["val"].Value;
                 // Each code is a Windows-1251 byte; for example "&41" becomes "A" and "&C0" "А".
-                var b1 = Convert.ToByte(hex, 16);
-                var ch = Encoding.GetEncoding(1251).GetString(new [] { b1 });
+                var charByte = Convert.ToByte(hex, 16);
+                var ch = Encoding.GetEncoding(1251).GetString(new [] { charByte });
                 hex = "&"+hex;
                 dict[hex] = ch;
             }
