@@ -27,7 +27,7 @@ namespace BC4000Plugin
         {
             if (OnDataReady != null && info != null)
             {
-                OnDataReady(this, new DataReadyEventArgs((info.Address).ToString(), data));
+                OnDataReady(this, new DataReadyEventArgs(info.Address.ToString(), data));
             }
         }
 
