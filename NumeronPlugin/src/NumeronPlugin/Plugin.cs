@@ -108,19 +108,19 @@ namespace NumeronPlugin
         {
             // Sending order: Start, one Info block per Info element, Counter, one Nominal block
             // per note type, then End. Every block carries msg.Name as its id.
-            sendBlock(msg.Name, new TransactionBlock((int) START_NUM, START_NAME));
+            sendBlock(msg.Name, new TransactionBlock(START_NUM, START_NAME));
 
             // ForEach on a null array does nothing, so a message without Info elements sends no
             // Info blocks.
             msg.Info.ForEach(info => sendInfo(msg.Name, info));
             sendCounter(msg);
 
-            sendBlock(msg.Name, new TransactionBlock((int) END_NUM, END_NAME));
+            sendBlock(msg.Name, new TransactionBlock(END_NUM, END_NAME));
         }
 
         private void sendInfo(string id, string info)
         {
-            var block = new TransactionBlock((int) INFO_NUM, INFO_NAME);
+            var block = new TransactionBlock(INFO_NUM, INFO_NAME);
             block.AddValue(INFO_PARAM, info);
             sendBlock(id, block);
         }
@@ -129,7 +129,7 @@ namespace NumeronPlugin
         {
             if (msg.Counter != null)
             {
-                var block = new TransactionBlock((int) COUNTER_NUM, COUNTER_NAME);
+                var block = new TransactionBlock(COUNTER_NUM, COUNTER_NAME);
                 block.AddValue(DEPOSIT_PARAM, msg.Counter.DepositID);
                 block.AddValue(START_PARAM, msg.Counter.StartTime);
                 block.AddValue(END_PARAM, msg.Counter.EndTime);
@@ -142,7 +142,7 @@ namespace NumeronPlugin
 
         private void sendNominal(string id, Nominal nominal)
         {
-            var block = new TransactionBlock((int) NOMINAL_NUM, NOMINAL_NAME);
+            var block = new TransactionBlock(NOMINAL_NUM, NOMINAL_NAME);
             block.AddValue(CURRENCY_PARAM, nominal.Currency);
             block.AddValue(VALUE_PARAM, nominal.Value);
             block.AddValue(NUMBER_PARAM, nominal.Number);
