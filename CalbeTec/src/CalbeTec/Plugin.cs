@@ -88,7 +88,7 @@ namespace CalbeTec
                     XmlDocument outputDocument = new XmlDocument();
                     using (XmlWriter writer = outputDocument.CreateNavigator().AppendChild())
                     {
-                        _transform.Transform((IXPathNavigable)document, writer);
+                        _transform.Transform(document, writer);
                     }
 
                     // The till is taken from the first till element found anywhere in the
