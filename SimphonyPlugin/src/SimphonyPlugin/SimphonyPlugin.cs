@@ -38,11 +38,11 @@ namespace SimphonyPlugin
         /// </summary>
         private readonly Dictionary<string, string> _replaceStrings = new Dictionary<string, string>
         {
-            {(((char) 0x01)).ToString(), "SOH"},
-            {(((char) 0x02)).ToString(), "STX"},
-            {(((char) 0x03)).ToString(), "ETX"},
-            {(((char) 0x04)).ToString(), "EOT"},
-            {(((char) 0x1C)).ToString(), "FS"}
+            {((char) SimphonyConst.SOH).ToString(), "SOH"},
+            {((char) SimphonyConst.STX).ToString(), "STX"},
+            {((char) SimphonyConst.ETX).ToString(), "ETX"},
+            {((char) SimphonyConst.EOT).ToString(), "EOT"},
+            {((char) SimphonyConst.FS).ToString(), "FS"}
         };
 
         /// <summary>
