@@ -73,7 +73,7 @@ namespace SimphonyPlugin
         /// <summary>
         /// Acknowledges one event by echoing the sequence field of the received event.
         /// </summary>
-        public void event_responce(string id)
+        public void event_response(string id)
         {
             var sp = new SimphonyPacked
             {
@@ -182,10 +182,10 @@ namespace SimphonyPlugin
 
                 Trace.WriteLine(string.Format("SimphonyPlugin: SIMPHONY EVENT: {0}", formattedText(processData.ToArray())));
 
-                var recieved = Encoding.ASCII.GetString(processData.ToArray());
+                var received = Encoding.ASCII.GetString(processData.ToArray());
                 // Field 0 is the sequence number and field 2 is the function name. Frames with
                 // fewer than three fields are ignored.
-                var parameters = recieved.Split((char)SimphonyConst.FS);
+                var parameters = received.Split((char)SimphonyConst.FS);
 
                 if (parameters.Length <= 2)
                 {
@@ -203,20 +203,20 @@ namespace SimphonyPlugin
                 if (parameters.Length > 11 && parameters[2] == SimphonyConst.EVENT && OnDataReady != null)
                 {
                     var chk = parameters[5];
-                    recieved = parameters[11];
+                    received = parameters[11];
 
                     // Forwarded text always ends with a newline. For example, "TOTAL" becomes
                     // "TOTAL\r\n".
-                    if (!recieved.EndsWith(Environment.NewLine))
+                    if (!received.EndsWith(Environment.NewLine))
                     {
-                        recieved += Environment.NewLine;
+                        received += Environment.NewLine;
                     }
 
-                    OnDataReady(this, new DataReadyEventArgs(chk, recieved));
+                    OnDataReady(this, new DataReadyEventArgs(chk, received));
 
                     // The acknowledgement is sent only after the handler returns. If the handler
                     // throws, the till gets no reply.
-                    event_responce(parameters[0]);
+                    event_response(parameters[0]);
                 }
             }
         }
