@@ -53,7 +53,7 @@ namespace SplitterPlugin.Plugin
             };
         }
 
-        #region IPosPugin Members
+        #region IPosPlugin Members
 
         public string GetPluginType()
         {
