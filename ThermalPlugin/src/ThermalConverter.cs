@@ -27,12 +27,12 @@ namespace ThermalPlugin
 			}
 
 			XmlDocument xml = new XmlDocument();
-			XmlNode nodeTran = xml.AppendChild(xml.CreateElement(ThremalXmlConst.TRANSACTIONBLOCK));
-			XmlNode nodeFunctionNumber = nodeTran.AppendChild(xml.CreateElement(ThremalXmlConst.FUNCTIONNUMBER));
-			XmlNode nodeFunctionCode = nodeTran.AppendChild(xml.CreateElement(ThremalXmlConst.FUNCTIONCODE));
+			XmlNode nodeTran = xml.AppendChild(xml.CreateElement(ThermalXmlConst.TRANSACTIONBLOCK));
+			XmlNode nodeFunctionNumber = nodeTran.AppendChild(xml.CreateElement(ThermalXmlConst.FUNCTIONNUMBER));
+			XmlNode nodeFunctionCode = nodeTran.AppendChild(xml.CreateElement(ThermalXmlConst.FUNCTIONCODE));
 			nodeFunctionCode.InnerText = function;
-			XmlNode nodeFunctionName = nodeTran.AppendChild(xml.CreateElement(ThremalXmlConst.FUNCTIONAME));
-			XmlNode nodeTransTimestamp = nodeTran.AppendChild(xml.CreateElement(ThremalXmlConst.TRANSACTIONTIMESTAMP));
+			XmlNode nodeFunctionName = nodeTran.AppendChild(xml.CreateElement(ThermalXmlConst.FUNCTIONNAME));
+			XmlNode nodeTransTimestamp = nodeTran.AppendChild(xml.CreateElement(ThermalXmlConst.TRANSACTIONTIMESTAMP));
 			nodeTransTimestamp.InnerText = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff");
 
 			// The function's default entry is used unless an argument at some index equals an
@@ -50,7 +50,7 @@ namespace ThermalPlugin
 				{
 					for (int i = 0; i < cmds.Length; i++)
 					{
-						XmlNode node = nodeTran.AppendChild(xml.CreateElement((string.Format(ThremalXmlConst.TAG_COMMAND, i))));
+						XmlNode node = nodeTran.AppendChild(xml.CreateElement((string.Format(ThermalXmlConst.TAG_COMMAND, i))));
 						node.InnerText = cmds[i];
 						if (thFunDefArray != null && thFunEx == null)
 						{
@@ -72,7 +72,7 @@ namespace ThermalPlugin
 			
 			// With oneLevel the items sit directly under TransactionBlock instead of under an
 			// Items element.
-			XmlNode nodeItems = oneLevel ? nodeTran : nodeTran.AppendChild(xml.CreateElement(string.Format(ThremalXmlConst.TAG_ITEMS)));
+			XmlNode nodeItems = oneLevel ? nodeTran : nodeTran.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_ITEMS)));
 			if (string.IsNullOrEmpty(thFunDef.RegExp))
 			{
 				if (!string.IsNullOrEmpty(text))
@@ -86,7 +86,7 @@ namespace ThermalPlugin
 						string[] items = lines[i].Split(ThermalPacketConst.NUMBER_SPLITTER);
 						for (int j = 0; j < items.Length; j++)
 						{
-							XmlNode node = nodeItems.AppendChild(xml.CreateElement(string.Format(ThremalXmlConst.TAG_ITEM, idx)));
+							XmlNode node = nodeItems.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_ITEM, idx)));
 							node.InnerText = items[j];
 							idx++;
 						}
@@ -104,7 +104,7 @@ namespace ThermalPlugin
 					for (int idx = 1; idx < m.Groups.Count; idx++)
 					{
 						Group j = m.Groups[idx];
-						XmlNode node = nodeItems.AppendChild(xml.CreateElement(string.Format(ThremalXmlConst.TAG_ITEM, idx)));
+						XmlNode node = nodeItems.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_ITEM, idx)));
 						if (!string.IsNullOrEmpty(j.Value))
 						{
 							node.InnerText = j.Value;

@@ -1,9 +1,9 @@
 namespace ThermalPlugin
 {
-	class ThremalXmlConst
+	class ThermalXmlConst
 	{
 		public const string FUNCTIONNUMBER = "FunctionNumber";
-		public const string FUNCTIONAME = "FunctionName";
+		public const string FUNCTIONNAME = "FunctionName";
 		public const string FUNCTIONCODE = "FunctionCode";
 		public const string TRANSACTIONBLOCK = "TransactionBlock";
 		public const string TRANSACTIONTIMESTAMP = "TransactionTimestamp";
