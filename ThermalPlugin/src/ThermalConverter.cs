@@ -50,7 +50,7 @@ namespace ThermalPlugin
 				{
 					for (int i = 0; i < cmds.Length; i++)
 					{
-						XmlNode node = nodeTran.AppendChild(xml.CreateElement((string.Format(ThermalXmlConst.TAG_COMMAND, i))));
+						XmlNode node = nodeTran.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_COMMAND, i)));
 						node.InnerText = cmds[i];
 						if (thFunDefArray != null && thFunEx == null)
 						{
@@ -72,7 +72,7 @@ namespace ThermalPlugin
 			
 			// With oneLevel the items sit directly under TransactionBlock instead of under an
 			// Items element.
-			XmlNode nodeItems = oneLevel ? nodeTran : nodeTran.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_ITEMS)));
+			XmlNode nodeItems = oneLevel ? nodeTran : nodeTran.AppendChild(xml.CreateElement(ThermalXmlConst.TAG_ITEMS));
 			if (string.IsNullOrEmpty(thFunDef.RegExp))
 			{
 				if (!string.IsNullOrEmpty(text))
