@@ -39,7 +39,7 @@ namespace ThermalPlugin
 			// entry's Value; only the first such match is kept.
 			ThermalEntry thFunDef = thf.ThermalDefault;
 			ThermalEntry thFunEx = null;
-			ThermalEntry[] thFunDefArray = thf.Entries;
+			ThermalEntry[] thFunEntries = thf.Entries;
 
 			if (!string.IsNullOrEmpty(command))
 			{
@@ -52,9 +52,9 @@ namespace ThermalPlugin
 					{
 						XmlNode node = nodeTran.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_COMMAND, i)));
 						node.InnerText = cmds[i];
-						if (thFunDefArray != null && thFunEx == null)
+						if (thFunEntries != null && thFunEx == null)
 						{
-							thFunEx = thFunDefArray.FirstOrDefault(o => (o.Index == i) && o.Value != null && o.Value == cmds[i]);
+							thFunEx = thFunEntries.FirstOrDefault(o => (o.Index == i) && o.Value != null && o.Value == cmds[i]);
 						}
 					}
 				}
@@ -103,11 +103,11 @@ namespace ThermalPlugin
 					// still produce an empty element to keep positions.
 					for (int idx = 1; idx < m.Groups.Count; idx++)
 					{
-						Group j = m.Groups[idx];
+						Group group = m.Groups[idx];
 						XmlNode node = nodeItems.AppendChild(xml.CreateElement(string.Format(ThermalXmlConst.TAG_ITEM, idx)));
-						if (!string.IsNullOrEmpty(j.Value))
+						if (!string.IsNullOrEmpty(group.Value))
 						{
-							node.InnerText = j.Value;
+							node.InnerText = group.Value;
 						}
 					}
 				}
