@@ -52,7 +52,7 @@ namespace PosAggregatorSetup
             }
             set 
             {
-                this.numericUpDownDeepStorage.Value = (Decimal)value;
+                this.numericUpDownDeepStorage.Value = value;
             }
         }
 
@@ -110,7 +110,7 @@ namespace PosAggregatorSetup
             msg.SetParam<uint>("timeout", connection.Timeout);
 			msg.SetParam("active", connection.Active);
             msg.SetParam<Guid>("guid", connection.GetGuid());
-            msg.SetParam<int>("flags", (int)connection.GetFlags());
+            msg.SetParam<int>("flags", connection.GetFlags());
             return msg;
         }
 
