@@ -32,30 +32,30 @@ namespace PosShopSetup.Plugin
 
     public void OnPanelLoad(string parameters)
     {
-      Msg parsms = new Msg(parameters);
+      Msg msg = new Msg(parameters);
 
       // список всех оконечников
-      int terminal_cnt = parsms.GetParamAsInt32(countParamName(TERMINAL));
+      int terminal_cnt = msg.GetParamAsInt32(countParamName(TERMINAL));
       // Keyed by terminal id, so a repeated id keeps the last name read.
       Dictionary<string, string> terminals = new Dictionary<string, string>();
       for (int i = 0; i < terminal_cnt; i++)
-        terminals[parsms.GetParam(paramName(TERMINAL, PARAM_ID, i))]
-          = parsms.GetParam(paramName(TERMINAL, PARAM_NAME, i));
+        terminals[msg.GetParam(paramName(TERMINAL, PARAM_ID, i))]
+          = msg.GetParam(paramName(TERMINAL, PARAM_NAME, i));
 
       // Stays empty when no shop matches SourceId, so nothing is preselected.
       IList<string> available = new List<string>();
 
       // список выделенных
-      int shop_cnt = parsms.GetParamAsInt32(countParamName(SHOP));
+      int shop_cnt = msg.GetParamAsInt32(countParamName(SHOP));
       for (int j = 0; j < shop_cnt; j++)
       {
-        string id = parsms.GetParam(paramName(SHOP, PARAM_ID, j));
-        IList<string> listed = decodeTerminalsList(parsms.GetParam(paramName(SHOP, PARAM_TERMINALS_LIST, j)));
+        string id = msg.GetParam(paramName(SHOP, PARAM_ID, j));
+        IList<string> listed = decodeTerminalsList(msg.GetParam(paramName(SHOP, PARAM_TERMINALS_LIST, j)));
 
         // The current shop's own list becomes the preselection. Terminals listed by any other shop
         // are dropped from the choice, so only free terminals and this shop's own terminals stay
         // visible.
-        if (id == parsms.SourceId)
+        if (id == msg.SourceId)
           available = listed;
         else
           foreach (string term in listed)
