@@ -10,11 +10,11 @@ namespace AlohaSpyPlugin
     public class ProcessElement {        
         protected string _FunctionNumber;        
         protected OnProcessDelegate _OnProcessDelegate;
-        public ProcessElement (string FunciontNumber, OnProcessDelegate OnProcessDelegateFunc) {
+        public ProcessElement (string functionNumber, OnProcessDelegate OnProcessDelegateFunc) {
             // The id is required because it is always written as FunctionNumber.
-            if (string.IsNullOrEmpty(FunciontNumber)) throw new ArgumentNullException("FunciontNumber");
+            if (string.IsNullOrEmpty(functionNumber)) throw new ArgumentNullException("functionNumber");
 
-            _FunctionNumber = FunciontNumber;
+            _FunctionNumber = functionNumber;
             _OnProcessDelegate = OnProcessDelegateFunc;
         }        
 
