@@ -164,19 +164,19 @@ namespace AlohaSpyPlugin
         protected string OnII(XmlDocument doc, XmlNode rootNode, string msg) {
             // All three patterns are tried in insertion order. If more than one matches, the last
             // one sets both the number and the check.
-            Dictionary<string, Regex> pair = new Dictionary<string, Regex>(); 
-            pair.Add("200", regexOrderSelected);
-            pair.Add("201", regexCheckClosed);
-            pair.Add("202", regexCheckAdded);
+            Dictionary<string, Regex> patterns = new Dictionary<string, Regex>(); 
+            patterns.Add("200", regexOrderSelected);
+            patterns.Add("201", regexCheckClosed);
+            patterns.Add("202", regexCheckAdded);
 
-            foreach (KeyValuePair<string, Regex> pair1 in pair) {    
-                Match mr = pair1.Value.Match(msg);
+            foreach (KeyValuePair<string, Regex> pattern in patterns) {    
+                Match mr = pattern.Value.Match(msg);
             
                 if (mr.Success)
                 {
                     // Overwrites the "8" that Call already wrote, replacing it with 200, 201 or
                     // 202. This relies on Call appending FunctionNumber before the handler runs.
-                    rootNode.SelectSingleNode(AlohaXmlParams.FUNCTIONNUMBER).InnerText = pair1.Key;
+                    rootNode.SelectSingleNode(AlohaXmlParams.FUNCTIONNUMBER).InnerText = pattern.Key;
                     _SelectedCheck = mr.Groups["check_number"].Value;
                 }
             }
