@@ -265,8 +265,7 @@ namespace AlohaSpyPlugin
             double total = (double.Parse(n_item_price, _nfi) * double.Parse( n_item_count, _nfi));
             // Convert.ToString uses the current culture, so a comma decimal is turned back into a
             // dot here.
-            string result = NormalizeNumber(Convert.ToString(total));
-            return result;
+            return NormalizeNumber(Convert.ToString(total));
         }
     
         protected string OnIT(XmlDocument doc, XmlNode rootNode, string msg) {            
