@@ -15,7 +15,7 @@ namespace MiniPosPlugin
     private const int MAX_BUFFER_SIZE = 1024000;
 
     private string _inputDataBuffer = string.Empty;
-    private int _lastAnalizedIndexInBuffer;
+    private int _lastAnalyzedIndexInBuffer;
 
     public string GetFullDescription()
     {
@@ -46,7 +46,7 @@ namespace MiniPosPlugin
       if (_inputDataBuffer.Length > MAX_BUFFER_SIZE)
       {
         _inputDataBuffer = string.Empty;
-        _lastAnalizedIndexInBuffer = 0;
+        _lastAnalyzedIndexInBuffer = 0;
       }
 
       if (!string.IsNullOrEmpty(inputData))
@@ -84,12 +84,12 @@ namespace MiniPosPlugin
       // The search resumes near where the previous call stopped so an already scanned partial
       // event is not rescanned from the start.
       while ((eventEndIndex = _inputDataBuffer.IndexOf
-          (EventParser.EVENT_END, _lastAnalizedIndexInBuffer)) != -1)
+          (EventParser.EVENT_END, _lastAnalyzedIndexInBuffer)) != -1)
       {
         string eventData = _inputDataBuffer.Substring(startIndex: 0, length: eventEndIndex);
         _inputDataBuffer = _inputDataBuffer.Remove(startIndex: 0, count: eventEndIndex + 1);
         // After removal the buffer starts at the next event, so scanning restarts from index 0.
-        _lastAnalizedIndexInBuffer = 0;
+        _lastAnalyzedIndexInBuffer = 0;
         if (eventData.IndexOf(EventParser.EVENT_START) == 0)
         {
           eventData = eventData.Remove(startIndex: 0, count: EventParser.EVENT_START.Length);
@@ -334,8 +334,8 @@ namespace MiniPosPlugin
       }
 
       //	if the last query hasn't got 0x0A at the end we should analyze it again next time new data come
-      _lastAnalizedIndexInBuffer = _inputDataBuffer.Length - 1;
-      if (_lastAnalizedIndexInBuffer < 0) _lastAnalizedIndexInBuffer = 0;
+      _lastAnalyzedIndexInBuffer = _inputDataBuffer.Length - 1;
+      if (_lastAnalyzedIndexInBuffer < 0) _lastAnalyzedIndexInBuffer = 0;
       return ErrorType.NoError;
     }
 
