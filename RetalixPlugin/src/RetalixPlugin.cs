@@ -62,7 +62,7 @@ namespace RetalixPlugin
                 {
                     if (stop != 0)
                     {
-                        string taw_data = m_buffer.Substring(start, stop - start);
+                        string rawData = m_buffer.Substring(start, stop - start);
                         m_buffer = m_buffer.Remove(0, stop);
 
                         XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(StorePoint_PositiveEvent));
@@ -71,7 +71,7 @@ namespace RetalixPlugin
                         // in external content while it is read.
                         settings.DtdProcessing = DtdProcessing.Ignore;
                         settings.XmlResolver = null;
-                        XmlReader reader = XmlReader.Create(new StringReader(taw_data.ToString()), settings);
+                        XmlReader reader = XmlReader.Create(new StringReader(rawData), settings);
 
                         StorePoint_PositiveEvent obj = null;
                         try
@@ -83,12 +83,12 @@ namespace RetalixPlugin
                             }
                             else
                             {
-                                outVal += taw_data;
+                                outVal += rawData;
                             }
                         }
                         catch (InvalidOperationException g)
                         {
-                            outVal += taw_data;
+                            outVal += rawData;
                         }
                     }
                 }
