@@ -234,8 +234,7 @@ namespace RetalixPlugin
             if (m_error >= ErrorString.Length || m_error < 0)
                 return "Unknown Error";
 
-            String k = ErrorString[m_error];
-            return k;
+            return ErrorString[m_error];
         }
         public object GetErrorForPos()
         {
