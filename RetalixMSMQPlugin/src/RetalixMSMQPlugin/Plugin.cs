@@ -18,12 +18,12 @@ namespace RetalixMSMQPlugin
         {
             try
             {
-                var msXml = new XmlStringSerializer<MsmqMsg>(Encoding.Unicode.GetString(data)).Deserialize();
-                if (msXml == null)
+                var msmqMsg = new XmlStringSerializer<MsmqMsg>(Encoding.Unicode.GetString(data)).Deserialize();
+                if (msmqMsg == null)
                     throw new Exception("MsmqMsg not created!");
-                string debugLog = msXml.GetXml();
+                string eventXml = msmqMsg.GetXml();
 
-                StorePoint_PositiveEvent retalixEvent = new XmlStringSerializer<StorePoint_PositiveEvent>(debugLog).Deserialize();
+                StorePoint_PositiveEvent retalixEvent = new XmlStringSerializer<StorePoint_PositiveEvent>(eventXml).Deserialize();
                 if (retalixEvent == null)
                     throw new Exception("StorePoint_PositiveEvent not created!");
                 if (info != null && !string.IsNullOrEmpty(info.Terminal))
@@ -36,7 +36,7 @@ namespace RetalixMSMQPlugin
                     CSU.Call(this, OnDataReady, new DataReadyEventArgs(retalixEvent.EventHeaderCollection[0].Terminal, doc));
                     return;
                 }
-                onError(new Exception("Incorrect data: " + debugLog));
+                onError(new Exception("Incorrect data: " + eventXml));
             }
             catch (Exception ex)
             {
