@@ -66,8 +66,8 @@ namespace RetalixMSMQPlugin
 
                         using (CryptoStream csStream = new CryptoStream(stream, encryptor, CryptoStreamMode.Write))
                         {
-                            byte[] u8bytes = Encoding.Unicode.GetBytes(what);
-                            csStream.Write(u8bytes, 0, u8bytes.Length);
+                            byte[] unicodeBytes = Encoding.Unicode.GetBytes(what);
+                            csStream.Write(unicodeBytes, 0, unicodeBytes.Length);
                             csStream.FlushFinalBlock();
                         }
                     }
